@@ -1,0 +1,6 @@
+namespace AMConfigsParser {
+    public enum TypeJson {
+        ProjectInfo = 0,
+        BuildParams = 1
+    }
+}

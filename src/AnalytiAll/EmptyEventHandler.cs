@@ -1,0 +1,3 @@
+namespace AnalytiAll {
+    public delegate void EmptyEventHandler();
+}

@@ -1,0 +1,7 @@
+namespace Assets.SimpleAndroidNotifications {
+    public enum NotificationExecuteMode {
+        Schedule = 0,
+        Exact = 1,
+        ExactAndAllowWhileIdle = 2
+    }
+}

@@ -1,0 +1,3 @@
+namespace CustomCode {
+    public delegate void EmptyEventHandler();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class coordinate : MonoBehaviour {
+
+    public int x, y;
+}
