@@ -1020,7 +1020,7 @@ public class BattleManager
         Point p = pf.Vector2ToPoint(pos);
         UpdateWeights();
         Point resP = new Point(p.r, p.c);
-        if (resP.r >= 0 && resP.r < rows && resP.c >= 0 && resP.c < cols && pf.a[resP.r][resP.c] == 0 && weights[resP.r][resP.c] <= 5)
+        if (resP.r >= 0 && resP.r < rows && resP.c >= 0 && resP.c < cols && pf.map[resP.r][resP.c] == 0 && weights[resP.r][resP.c] <= 5)
         {
             return pf.PointToVector2(resP);
         }
@@ -1037,7 +1037,7 @@ public class BattleManager
                 float cellDist = Point.Distance(p, cellPos);
                 if (cellPos.r >= 0 && cellPos.r < rows &&
                     cellPos.c >= 0 && cellPos.c < cols &&
-                    pf.a[cellPos.r][cellPos.c] == 0 && cellDist < minDist &&
+                    pf.map[cellPos.r][cellPos.c] == 0 && cellDist < minDist &&
                     weights[cellPos.r][cellPos.c] <= 5)
                 {
                     resP.r = cellPos.r;

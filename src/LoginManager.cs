@@ -142,7 +142,7 @@ public class LoginManager : MonoBehaviour
                 AnalytiAll.EventManager.LogEvent("Login Successful", Main.toDictionary("exist", "true"));
                 // A known account with a different stored ID replaces the local ID and bumps
                 // numberGame.
-                if (ProfileManager.profile.uniqueid.Equals(unique))
+                if (unique.Equals(ProfileManager.profile.uniqueid))
                 {
                 }
                 else

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 
-public delegate void profileLoadingDoneEvent();
-public delegate void onProfileLoadingEvent(float value);
-
 /// <summary>
 /// Loads the signed-in player's profile from the server and saves army setups back. One instance
 /// per scene is expected, because Awake overwrites the static reference.

@@ -204,7 +204,7 @@ public class Unit: MonoBehaviour {
         {
             // A negative difference means the unit's birth time is still ahead: it shows the
             // countdown.
-            float timer = GameTimer.instance.GetGlobalTimeMs() - unitInfo.bornGlobalTimeMs;
+            float timer = (float)(GameTimer.instance.GetGlobalTimeMs() - unitInfo.bornGlobalTimeMs);
 
             if (timer < 0)
             {
