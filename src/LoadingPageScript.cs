@@ -313,8 +313,9 @@ public class LoadingPageScript : MonoBehaviour
     {
         if (progressUpdateSlider != null)
         {
-            // The result is never applied, so async operation progress does not move the slider.
+            // Async operation progress moves the slider from the last saved value up to 0.8.
             float valueToSet = sliderValueBeforeNextStep + value * (0.8f - sliderValueBeforeNextStep);
+            progressUpdateSlider.value = valueToSet;
         }
     }
 

@@ -172,8 +172,8 @@ public class TrophyManager : MonoBehaviour {
 				return;
 			}
 			// An existing timer with the same id is replaced, not duplicated, so each slot keeps
-			// one end time.
-			timerList[index] = new Timer (_tID, endTimeStamp);
+			// one end time; like AddTimer it stores seconds.
+			timerList[index] = new Timer (_tID, endTimeStamp / 1000);
 		}
 		LockAllIfOneIsInProgress ();
 	}
@@ -195,8 +195,7 @@ public class TrophyManager : MonoBehaviour {
 			Debug.LogError ("Bad EndTime string " + endTimeStamp);
 			return;
 		}
-		// The end time is divided by 1000 here so it is in seconds like localTime. RefreshTimer's
-		// replacement path stores the parsed value without this division.
+		// The end time is divided by 1000 here so it is in seconds like localTime.
 		timerList.Add (new Timer (tID, endTime / 1000));
 	}
 

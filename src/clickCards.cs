@@ -66,7 +66,7 @@ public class clickCards : MonoBehaviour {
         MyGame.instance.tutorialHand.transform.position = new Vector2(-2.06f, -7.92f);
 
         // Only cards placed on the field show the arena placement view.
-        if (info.cclass != "support" && info.cclass != "powerup" && info.name != "air_troops")
+        if (info.cclass != "support" && info.cclass != "power_up" && info.name != "air_troops")
         {
             MyGame.instance.ArenaCard.SetActive(true);
         }
@@ -142,7 +142,7 @@ public class clickCards : MonoBehaviour {
     {
         // Support and power-up cards only need to be dropped above the hand, with no field cell
         // check.
-        if (info.cclass == "support" || info.cclass == "powerup")
+        if (info.cclass == "support" || info.cclass == "power_up")
         {
             if (coordinates.y > selfParent.transform.position.y + selfParent.bounds.size.y / 2)
             {

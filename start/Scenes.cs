@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-class Scenes : Build
+public class Scenes : Build
 {
     /// <summary>
     /// LoadingPage is first; Menu comes in the asset bundle; ModeSelect, Game and Dummy are build scenes.
