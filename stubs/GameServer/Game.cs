@@ -182,10 +182,15 @@ namespace GameServer
             };
         }
 
-        static JObject Resource(string type, int count) => new JObject { { "TYPE", type }, { "COUNT", count } };
+        static JObject Resource(string type, int count)
+        {
+            return new JObject { { "TYPE", type }, { "COUNT", count } };
+        }
 
-        static JObject ArmyJson(Profile user) =>
-            (JObject)user.Army?.DeepClone() ?? new JObject { { "current", 1 }, { "items", new JArray() } };
+        static JObject ArmyJson(Profile user)
+        {
+            return user.Army != null ? (JObject)user.Army.DeepClone() : new JObject { { "current", 1 }, { "items", new JArray() } };
+        }
 
         JObject SetArmy(Profile user, IDictionary<string, string> form)
         {
@@ -329,7 +334,10 @@ namespace GameServer
         }
 
         /// <summary>An opening trophy whose end time has passed is Ready.</summary>
-        static string StatusOf(Slot s, long now) => s.Status == "InProgress" && now >= s.End ? "Ready" : s.Status;
+        static string StatusOf(Slot s, long now)
+        {
+            return s.Status == "InProgress" && now >= s.End ? "Ready" : s.Status;
+        }
 
         static void Begin(Slot s, JToken row, long now)
         {
@@ -344,7 +352,10 @@ namespace GameServer
             return int.TryParse(Get(form, "SLOT_ID"), out id) && id >= 0 && id < user.Trophies.Count ? user.Trophies[id] : null;
         }
 
-        JToken TrophyRow(string type) => trophyInfo.FirstOrDefault(r => (string)r["trophy_id"] == type && type != "");
+        JToken TrophyRow(string type)
+        {
+            return trophyInfo.FirstOrDefault(r => (string)r["trophy_id"] == type && type != "");
+        }
 
         static string Get(IDictionary<string, string> form, string key)
         {
@@ -352,10 +363,19 @@ namespace GameServer
             return form.TryGetValue(key, out value) ? value : "";
         }
 
-        static JObject Error(string message) => new JObject { { "error", message } };
+        static JObject Error(string message)
+        {
+            return new JObject { { "error", message } };
+        }
 
-        static long Now() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
 
-        static string Text(long value) => value.ToString(CultureInfo.InvariantCulture);
+        static string Text(long value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
     }
 }

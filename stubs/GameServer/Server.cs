@@ -31,7 +31,10 @@ namespace GameServer
         /// <summary>Raised with each line added to Log.</summary>
         public event Action<string> Requested;
 
-        public string Url => "http://127.0.0.1:" + port + "/";
+        public string Url
+        {
+            get { return "http://127.0.0.1:" + port + "/"; }
+        }
 
         /// <param name="baseDir">Folder holding data/ and assets/; default the folder of this assembly.</param>
         public Server(int port, string baseDir = null)
@@ -53,7 +56,7 @@ namespace GameServer
 
         public void Stop()
         {
-            listener?.Close();
+            if (listener != null) listener.Close();
             listener = null;
         }
 
@@ -146,8 +149,10 @@ namespace GameServer
             Reply(context, 404, "Not Found");
         }
 
-        static void Reply(HttpListenerContext context, int status, string text) =>
+        static void Reply(HttpListenerContext context, int status, string text)
+        {
             Reply(context, status, "text/plain", Encoding.UTF8.GetBytes(text));
+        }
 
         static void Reply(HttpListenerContext context, int status, string contentType, byte[] body)
         {
@@ -165,7 +170,7 @@ namespace GameServer
             {
                 Log.Add(line);
             }
-            Requested?.Invoke(line);
+            if (Requested != null) Requested(line);
         }
 
         /// <summary>Parses application/x-www-form-urlencoded text, '+' meaning a space.</summary>
@@ -180,6 +185,9 @@ namespace GameServer
             return form;
         }
 
-        static string Unescape(string text) => Uri.UnescapeDataString(text.Replace('+', ' '));
+        static string Unescape(string text)
+        {
+            return Uri.UnescapeDataString(text.Replace('+', ' '));
+        }
     }
 }
