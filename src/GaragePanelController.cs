@@ -97,6 +97,7 @@ public class GaragePanelController : MonoBehaviour
 		// Pages beyond the deck count are scrolled to but never become the current set.
 		if (value < BaseProfile.instance.playersDeck.setup.Length) {
 			BaseProfile.instance.currentSet = value;
+			ProfileManager.instance.CallSaveSetupsOnServer();
 		}
 		
 		RefreshCollection();

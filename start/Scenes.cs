@@ -128,7 +128,8 @@ public class Scenes : Build
         card.cardImage = card.button.image;
         card.levelText = Label("Level", card);
         card.countText = Label("Count", card);
-        card.lockedMark = Obj("Locked", card, false);
+        card.lockedMark = Label("Locked", card, "locked").gameObject;
+        card.lockedMark.SetActive(false);
         return card;
     }
 

@@ -2,6 +2,7 @@
 // server stand-in, and drives it with the start's typed commands.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -15,8 +16,28 @@ sealed class Harness : IDisposable
     public GameServer.Server Server;
     public StringWriter Log = new StringWriter();
 
-    public Harness(string firstScene, bool withServer = true)
+    public Harness(string firstScene, bool startServer = true)
     {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Server = new GameServer.Server(port, AppDomain.CurrentDomain.BaseDirectory);
+        if (startServer) Server.Start();
+        LoginManager.serverURL = Server.Url;
+        LoginManager.assetsURL = Server.Url + "assets/";
+        PlayerPrefs.FilePath = Path.GetTempFileName();
+        Headless.Out = Log;
+        Scenes.Register();
+        Restart(firstScene);
+    }
+
+    /// <summary>
+    /// Ends the running game and starts it again at the scene, on the same PlayerPrefs file and server.
+    /// </summary>
+    public void Restart(string scene)
+    {
+        PlayerPrefs.Save();
         Headless.Reset();
         foreach (Type t in new[] { typeof(BaseProfile), typeof(TrophyManager) })
         {
@@ -30,26 +51,8 @@ sealed class Harness : IDisposable
         LoadingPageScript.fastLoad = false;
         TrophyObject.canStartProgress = true;
         NTSound.volume = 1f;
-        PlayerPrefs.FilePath = Path.GetTempFileName();
-        Headless.Out = Log;
-        if (withServer)
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Server = new GameServer.Server(port);
-            Server.Start();
-            LoginManager.serverURL = Server.Url;
-            LoginManager.assetsURL = Server.Url + "assets/";
-        }
-        else
-        {
-            LoginManager.serverURL = "http://127.0.0.1:9/";
-            LoginManager.assetsURL = "http://127.0.0.1:9/assets/";
-        }
-        Scenes.Register();
-        if (firstScene != null) Headless.LoadSceneNow(firstScene);
+        PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+        if (scene != null) Headless.LoadSceneNow(scene);
     }
 
     public void Do(params string[] commands)
@@ -79,6 +82,19 @@ sealed class Harness : IDisposable
         return t == null ? null : t.text;
     }
 
+    /// <summary> What the start's show prints now. </summary>
+    public string Show()
+    {
+        int from = Log.GetStringBuilder().Length;
+        Commands.Show();
+        return Log.ToString().Substring(from);
+    }
+
+    public int Requests(string method)
+    {
+        lock (Server.Log) return Server.Log.Count(l => l.Contains("/api/method/" + method));
+    }
+
     /// <summary> Runs until the Menu has loaded the profile (the loading overlay is gone). </summary>
     public void ToMenu()
     {
@@ -91,7 +107,7 @@ sealed class Harness : IDisposable
     public void Dispose()
     {
         Headless.Reset();
-        if (Server != null) Server.Stop();
+        Server.Stop();
         Headless.Out = System.Console.Out;
     }
 }

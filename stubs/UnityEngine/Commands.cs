@@ -234,7 +234,7 @@ namespace UnityEngine
             o.WriteLine(string.Format(CultureInfo.InvariantCulture, "== scene {0}, time {1:F1}s", Headless.ActiveScene, Time.time));
             foreach (GameObject go in Headless.Live().Where(g => g.transform.parent == null && g.activeSelf && !g.persistent).OrderBy(g => g.order))
             {
-                ShowTree(go, 0, o);
+                foreach (string line in ShowTree(go, 0)) o.WriteLine(line);
             }
             foreach (string box in GUI.boxes) o.WriteLine("[GUI box] " + box);
             foreach (var b in GUI.buttons) o.WriteLine("[GUI button] " + b.Key);
@@ -245,14 +245,32 @@ namespace UnityEngine
             }
         }
 
-        static void ShowTree(GameObject go, int depth, TextWriter o)
+        /// <summary>
+        /// One line an object that holds something or contains what does; children without children of their own join
+        /// their parent's line.
+        /// </summary>
+        static List<string> ShowTree(GameObject go, int depth)
         {
-            string line = Describe(go);
-            if (line != null) o.WriteLine(new string(' ', depth * 2) + line);
-            foreach (Transform child in go.transform.children.ToList())
+            List<GameObject> children = go.transform.children.Select(c => c.gameObject).Where(c => c.activeSelf).ToList();
+            List<string> parts = new List<string>();
+            string own = Describe(go);
+            if (own != null) parts.Add(own);
+            foreach (GameObject leaf in children.Where(c => !c.transform.children.Any(g => g.gameObject.activeSelf)))
             {
-                if (child.gameObject.activeSelf) ShowTree(child.gameObject, line != null ? depth + 1 : depth, o);
+                string d = Describe(leaf);
+                if (d != null) parts.Add("| " + d);
             }
+            List<string> lines = new List<string>();
+            foreach (GameObject child in children.Where(c => c.transform.children.Any(g => g.gameObject.activeSelf)))
+            {
+                lines.AddRange(ShowTree(child, depth + 1));
+            }
+            if (parts.Count > 0 || lines.Count > 0)
+            {
+                if (own == null) parts.Insert(0, go.name);
+                lines.Insert(0, new string(' ', depth * 2) + string.Join(" ", parts));
+            }
+            return lines;
         }
 
         static string Describe(GameObject go)
@@ -273,7 +291,7 @@ namespace UnityEngine
             Toggle toggle = go.GetComponent<Toggle>();
             if (toggle != null) parts.Add("toggle " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? string.Empty : " (locked)"));
             Button button = go.GetComponent<Button>();
-            if (button != null) parts.Add(button.interactable ? "button" : "button (locked)");
+            if (button != null) parts.Add((button.interactable ? "button" : "button (locked)") + (button.image != null && button.image.sprite != null ? " " + button.image.sprite.name : string.Empty));
             Image image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.fillAmount < 1f) parts.Add(string.Format(CultureInfo.InvariantCulture, "fill {0:0.##}", image.fillAmount));
             if (image != null && image.enabled && image.sprite != null && go.GetComponent<Selectable>() == null && go.transform.childCount == 0) parts.Add("image " + image.sprite.name);

@@ -66,6 +66,9 @@ namespace UnityEngine
         public static int Seed = EnvInt("GAME_SEED", 12345);
         public static string PingHost = Env("GAME_PING_HOST", "127.0.0.1");
         public static string ResourcesPath = Env("GAME_RESOURCES", System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"));
+        /// <summary>GAME_REALTIME=1 keeps the virtual clock from running ahead of the real one.</summary>
+        public static bool RealTime = Env("GAME_REALTIME", "0") == "1";
+        static System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         public const float FrameTime = 1f / 30f;
 
         static Dictionary<string, SceneDef> scenes = new Dictionary<string, SceneDef>();
@@ -622,6 +625,7 @@ namespace UnityEngine
             }
 
             WWW.Pace();
+            if (RealTime && clock.Elapsed.TotalSeconds < realtime) Thread.Sleep(TimeSpan.FromSeconds(realtime - clock.Elapsed.TotalSeconds));
         }
 
         /// <summary>
