@@ -34,8 +34,8 @@ public class LoadingPageScript : MonoBehaviour
     static bool launchReported;
 
     /// <summary>
-    /// Set by LoadMainPageScene and cleared in OnDestroy, so only the next load of this scene shows
-    /// all shots at once and skips their animation.
+    /// Set by LoadMainPageScene and cleared when the fast path is taken, so only the next load of this
+    /// scene shows all shots at once and skips their animation.
     /// </summary>
     public static bool fastLoad = false;
 
@@ -246,6 +246,8 @@ public class LoadingPageScript : MonoBehaviour
 
         if (fastLoad)
         {
+            // Cleared here, where the fast path is taken, so a normal launch after this does not take it.
+            fastLoad = false;
             yield return new WaitForSeconds(1f);
             yield return null;
             AMEvents.Ad.Interstitial.ShowInterstitial();
@@ -444,8 +446,5 @@ public class LoadingPageScript : MonoBehaviour
         AssetBundleManager.onDownloadingProgress -= SetSliderValue;
         AssetBundleManager.onAnyAsyncOperation -= SetSliderValue;
         Main.RemoveBackAction();
-
-        // Resets the flag so a normal launch after this does not take the fast path.
-        fastLoad = false;
     }
 }

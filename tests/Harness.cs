@@ -48,6 +48,7 @@ sealed class Harness : IDisposable
         BattleManager.Dispose();
         GameTimer.Dispose();
         AssetBundles.AssetBundleManager.FlushAllDownloads();
+        ((System.Collections.IDictionary)typeof(AssetBundles.AssetBundleManager).GetField("loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         LoadingPageScript.fastLoad = false;
         TrophyObject.canStartProgress = true;
         NTSound.volume = 1f;

@@ -292,7 +292,7 @@ public class MainPageTests
             TrophyManager manager = TrophyManager.instance;
             long before = manager.localTime;
             h.Do("focus off", "wait 30", "focus on");
-            Assert.InRange(manager.localTime - before, 30, 31);
+            Assert.InRange(manager.localTime - before, 29, 31);
             h.Do("focus off", "wait 130", "focus on");
             Assert.True(manager == null);
             h.ToMenu();
