@@ -17,5 +17,6 @@ public class LevelManager
         }
     }
 
-    public int currentLevel;
+    /// <summary> -1 until a level is chosen; level 0 is the tutorial of the first launch. </summary>
+    public int currentLevel = -1;
 }

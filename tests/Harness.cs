@@ -39,7 +39,7 @@ sealed class Harness : IDisposable
     {
         PlayerPrefs.Save();
         Headless.Reset();
-        foreach (Type t in new[] { typeof(BaseProfile), typeof(TrophyManager) })
+        foreach (Type t in new[] { typeof(BaseProfile), typeof(TrophyManager), typeof(LevelManager) })
         {
             t.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
