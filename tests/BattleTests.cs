@@ -130,7 +130,7 @@ public class BattleTests
             List<CardMove> moves = BattleManager.instance.GetMoves().Where(m => m.playerIndex == 1).ToList();
             Assert.NotEmpty(moves);
             Assert.All(moves, m => Assert.True(m.position.y < 14f));
-            Assert.Contains(BattleManager.instance.GetPlayerUnits(1), u => !u.IsTower && u.unit != null);
+            Assert.Contains(moves.SelectMany(m => m.units), u => u.unit != null);
         }
     }
 

@@ -295,6 +295,11 @@ namespace UnityEngine
             Image image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.fillAmount < 1f) parts.Add(string.Format(CultureInfo.InvariantCulture, "fill {0:0.##}", image.fillAmount));
             if (image != null && image.enabled && image.sprite != null && go.GetComponent<Selectable>() == null && go.transform.childCount == 0) parts.Add("image " + image.sprite.name);
+            if (image != null && image.enabled && image.color.a < 1f) parts.Add(string.Format(CultureInfo.InvariantCulture, "alpha {0:0.##}", image.color.a));
+            ScrollSnap snap = go.GetComponent<ScrollSnap>();
+            if (snap != null) parts.Add("page " + (snap.CurrentIndex + 1) + " of " + (snap.content != null ? snap.content : go.transform).childCount);
+            RectTransform rect = go.transform as RectTransform;
+            if (scripts.Count > 0 && rect.sizeDelta != Vector2.zero) parts.Add("size " + rect.sizeDelta);
             CanvasGroup group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha < 1f) parts.Add(string.Format(CultureInfo.InvariantCulture, "alpha {0:0.##}", group.alpha));
             if (parts.Count == 0) return null;
