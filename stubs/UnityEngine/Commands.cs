@@ -302,6 +302,11 @@ namespace UnityEngine
             if (scripts.Count > 0 && rect.sizeDelta != Vector2.zero) parts.Add("size " + rect.sizeDelta);
             CanvasGroup group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha < 1f) parts.Add(string.Format(CultureInfo.InvariantCulture, "alpha {0:0.##}", group.alpha));
+            SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+            if (parts.Count == 0 && go.transform.parent == null && sprite != null && sprite.enabled && sprite.sprite != null)
+            {
+                parts.Add("sprite " + sprite.sprite.name + " at " + go.transform.position);
+            }
             if (parts.Count == 0) return null;
             return go.name + " " + string.Join(" ", parts);
         }

@@ -314,7 +314,7 @@ namespace UnityEngine
     /// </summary>
     public class WWW : YieldInstruction, IDisposable
     {
-        static int inFlight;
+        internal static int inFlight;
         volatile bool done;
         float received;
         byte[] body = new byte[0];
@@ -403,8 +403,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// While a request is on the way a frame takes at least its real 1/30 s, so the virtual clock keeps pace
-        /// with the network.
+        /// While a request or a ping is on the way a frame takes at least its real 1/30 s, so the virtual clock keeps
+        /// pace with the network.
         /// </summary>
         internal static void Pace()
         {
@@ -422,6 +422,7 @@ namespace UnityEngine
         public Ping(string address)
         {
             string host = Headless.PingHost;
+            Interlocked.Increment(ref WWW.inFlight);
             new Thread(() =>
             {
                 try
@@ -439,6 +440,7 @@ namespace UnityEngine
                 catch (Exception)
                 {
                 }
+                Interlocked.Decrement(ref WWW.inFlight);
             }) { IsBackground = true }.Start();
         }
 
