@@ -40,7 +40,7 @@ public class LoadingAndMenuTests
             h.Restart("LoadingPage");
             Assert.True(h.Until(() => Harness.Find("BadVersionPanel") != null, 10f));
             h.Do("click StoreButton", "wait 5");
-            Assert.Equal("https://store.example/google/dash_of_tanks", Application.lastOpenedURL);
+            Assert.Contains("OpenURL: https://store.example/google/dash_of_tanks", h.Log.ToString());
             Assert.Equal("LoadingPage", Headless.ActiveScene);
         }
     }

@@ -84,7 +84,6 @@ namespace AMUtils
         public bool IsString { get { return type == Type.STRING; } }
         public bool IsObject { get { return type == Type.OBJECT; } }
         public bool IsArray { get { return type == Type.ARRAY; } }
-        public bool IsNull { get { return type == Type.NULL; } }
 
         /// <summary>
         /// Number of elements or fields; -1 for a value that holds none.
@@ -92,7 +91,6 @@ namespace AMUtils
         public int Count { get { return list == null ? -1 : list.Count; } }
 
         public AMJSONObject this[int index] { get { return list[index]; } }
-        public AMJSONObject this[string key] { get { return GetField(key); } }
 
         public bool HasField(string name) { return IsObject && keys.Contains(name); }
 
@@ -136,7 +134,6 @@ namespace AMUtils
         }
 
         public void AddField(string name, int value) { AddField(name, new AMJSONObject { type = Type.NUMBER, n = value }); }
-        public void AddField(string name, string value) { AddField(name, new AMJSONObject { type = Type.STRING, str = value }); }
 
         JToken ToToken()
         {

@@ -75,9 +75,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play(bool withChildren = true) { isPlaying = true; }
-        public void Stop(bool withChildren = true) { isPlaying = false; }
+        public void Play(bool withChildren = true) { }
+        public void Stop(bool withChildren = true) { }
         public void Clear(bool withChildren = true) { }
     }
 
@@ -91,7 +90,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public bool mute;
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -110,7 +108,7 @@ namespace UnityEngine
 
         void Played()
         {
-            if (volume > 0f && !mute) played.Add(gameObject.name);
+            if (volume > 0f) played.Add(gameObject.name);
         }
     }
 
@@ -126,7 +124,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
     }
 
     public class GUISkin : Object

@@ -289,7 +289,6 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name);
             copy.active = source.active;
-            copy.tag = source.tag;
             map[source] = copy;
             map[source.transform] = copy.transform;
             foreach (Component c in source.components.Skip(1))

@@ -41,8 +41,6 @@ namespace UnityEngine
         public override string ToString() { return name; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Headless.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Headless.Clone(original, parent); }
-        public static Object Instantiate(Object original) { return Headless.Clone(original, null); }
 
         public static void Destroy(Object obj) { Headless.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Headless.Destroy(obj, t); }
@@ -91,17 +89,8 @@ namespace UnityEngine
             Headless.Register(this);
         }
 
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types)
-            {
-                if (GetComponent(t) == null) AddComponent(t);
-            }
-        }
-
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public string tag { get; set; }
 
         public bool activeSelf { get { return active; } }
 
@@ -205,14 +194,11 @@ namespace UnityEngine
             set { if (go != null) go.name = value; else base.name = value; }
         }
 
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
     }
 
     public class Behaviour : Component
@@ -255,14 +241,12 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Headless.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Headless.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Headless.CancelInvoke(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>
     /// Plain hierarchy: world positions add up, rotations multiply, scales multiply.
     /// </summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
@@ -287,7 +271,6 @@ namespace UnityEngine
             set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
@@ -315,17 +298,6 @@ namespace UnityEngine
             if (newParent != null) newParent.children.Add(this);
             if (worldPositionStays) position = world;
         }
-
-        public Transform Find(string n)
-        {
-            foreach (Transform child in children)
-            {
-                if (child.name == n) return child;
-            }
-            return null;
-        }
-
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 
     public class RectTransform : Transform

@@ -18,13 +18,11 @@ namespace UnityEngine
         public static float time { get { return Headless.time; } }
         public static float realtimeSinceStartup { get { return Headless.realtime; } }
         public static float timeSinceLevelLoad { get { return Headless.time - Headless.levelLoadTime; } }
-        public static int frameCount { get { return Headless.frameCount; } }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Headless.Out.WriteLine(message); }
-        public static void LogWarning(object message) { Headless.Out.WriteLine("WARNING: " + message); }
         public static void LogError(object message) { Headless.Out.WriteLine("ERROR: " + message); }
     }
 
@@ -55,7 +53,6 @@ namespace UnityEngine
                     if (p.Length < 3) continue;
                     string v = Uri.UnescapeDataString(p[2]);
                     if (p[1] == "i") values[p[0]] = int.Parse(v, CultureInfo.InvariantCulture);
-                    else if (p[1] == "f") values[p[0]] = float.Parse(v, CultureInfo.InvariantCulture);
                     else values[p[0]] = v;
                 }
                 return values;
@@ -69,21 +66,16 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in Values)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+                string type = kv.Value is int ? "i" : "s";
                 string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(kv.Key).Append('\t').Append(type).Append('\t').Append(Uri.EscapeDataString(v)).Append('\n');
             }
@@ -129,8 +121,6 @@ namespace UnityEngine
         static readonly string[] imageExtensions = { ".png" };
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type)
         {
@@ -189,7 +179,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Headless.Env("GAME_PLATFORM", "Android"), true);
         public static SystemLanguage systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), Headless.Env("GAME_LANGUAGE", "English"), true);
-        public static string lastOpenedURL;
 
         public static NetworkReachability internetReachability
         {
@@ -204,7 +193,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            lastOpenedURL = url;
             Headless.Out.WriteLine("OpenURL: " + url);
         }
     }
@@ -237,7 +225,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32, Return = 13
+        None = 0, Escape = 27
     }
 
     /// <summary>
@@ -249,7 +237,6 @@ namespace UnityEngine
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
     }
 
     /// <summary>
@@ -286,7 +273,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 
     /// <summary>
@@ -337,7 +323,6 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : received; } }
         public string error { get { return done ? err : null; } }
-        public byte[] bytes { get { return body; } }
         public string text { get { return Encoding.UTF8.GetString(body); } }
 
         void Fetch(byte[] post)
@@ -430,11 +415,7 @@ namespace UnityEngine
                     using (var p = new System.Net.NetworkInformation.Ping())
                     {
                         var reply = p.Send(host, 1000);
-                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
-                        {
-                            time = (int)reply.RoundtripTime;
-                            done = true;
-                        }
+                        done = reply.Status == System.Net.NetworkInformation.IPStatus.Success;
                     }
                 }
                 catch (Exception)
@@ -445,7 +426,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return done; } }
-        public int time { get; private set; }
         public void DestroyPing() { }
     }
 }

@@ -121,12 +121,10 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
 
         public Image image
         {
-            get { return (targetGraphic as Image) ?? GetComponent<Image>(); }
-            set { targetGraphic = value; }
+            get { return GetComponent<Image>(); }
         }
     }
 
@@ -179,16 +177,14 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         float current;
-        public float minValue = 0f;
-        public float maxValue = 1f;
 
         /// <summary>
-        /// Kept within minValue..maxValue.
+        /// Kept within 0..1.
         /// </summary>
         public float value
         {
             get { return current; }
-            set { current = Mathf.Clamp(value, minValue, maxValue); }
+            set { current = Mathf.Clamp01(value); }
         }
     }
 
@@ -197,22 +193,19 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Dragging moves its content; the console's drag gives the delta in world units, 100 pixels each.
+    /// Dragging moves its content up and down; the console's drag gives the delta in world units, 100 pixels each.
     /// </summary>
     public class ScrollRect : Behaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public RectTransform content;
         public Vector2 velocity;
-        public bool horizontal;
-        public bool vertical = true;
 
         public void OnBeginDrag(PointerEventData eventData) { }
 
         public void OnDrag(PointerEventData eventData)
         {
             if (content == null) return;
-            Vector2 d = eventData.delta * 100f;
-            content.anchoredPosition += new Vector2(horizontal ? d.x : 0f, vertical ? d.y : 0f);
+            content.anchoredPosition += new Vector2(0f, eventData.delta.y * 100f);
         }
 
         public void OnEndDrag(PointerEventData eventData) { }
