@@ -73,6 +73,9 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Nothing is drawn, so playing and stopping leave nothing to keep.
+    /// </summary>
     public class ParticleSystem : Component
     {
         public void Play(bool withChildren = true) { }
