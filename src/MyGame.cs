@@ -10,9 +10,6 @@ using System.Linq;
 /// </summary>
 public class MyGame : Game
 {
-    public const int ROWS = 29;
-    public const int COLUMNS = 21;
-
     /// <summary> Scene units per field cell. </summary>
     const float CELL = 0.5f;
 
@@ -57,12 +54,14 @@ public class MyGame : Game
     {
         base.Awake();
 
-        battlefield = new int[ROWS, COLUMNS];
-        weights = new int[ROWS, COLUMNS];
-        clickCards = new int[ROWS, COLUMNS];
-        for (int y = 0; y < ROWS; y++)
+        int rows = BattleManager.FIELD_SIZE.r;
+        int columns = BattleManager.FIELD_SIZE.c;
+        battlefield = new int[rows, columns];
+        weights = new int[rows, columns];
+        clickCards = new int[rows, columns];
+        for (int y = 0; y < rows; y++)
         {
-            for (int x = 0; x < COLUMNS; x++)
+            for (int x = 0; x < columns; x++)
             {
                 weights[y, x] = 1;
                 // The river crosses row 14; the bridges and the rock in the middle let units over.
@@ -161,7 +160,9 @@ public class MyGame : Game
         {
             int player = i / 3;
             CardInfo card = CardsFactory.instance.GetCardInfo(names[i % 3], level, 0f);
-            UnitInfo info = new UnitInfo(player, ((1000 + Mathf.Abs(card.id)) * 10 + player) * 10, card, positions[i]);
+            UnitInfo info = CardsFactory.instance.GetUnitInfo(player, card, positions[i], 1)[0];
+            // A tower stands on its cell, without the offset of a card's first unit.
+            info.position = positions[i];
             towers[i].transform.position = FieldToScenePosition(positions[i]);
             towers[i].unitInfo = info;
             info.SetUnit(towers[i]);

@@ -1,5 +1,6 @@
 // The start's scene builders: each creates the objects and components a scene holds, sets their inspector fields and
 // wires their buttons, as the engine does when it loads the scene.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,12 +95,12 @@ public class Scenes : Build
         nav.garageToggle = Toggle("GarageToggle", tabs.transform);
         Toggle trophiesToggle = Toggle("TrophiesToggle", tabs.transform);
         nav.shopToggle = Toggle("ShopToggle", tabs.transform);
-        nav.toggles = new System.Collections.Generic.List<Toggle> { nav.garageToggle, trophiesToggle, nav.shopToggle };
+        nav.toggles = new List<Toggle> { nav.garageToggle, trophiesToggle, nav.shopToggle };
 
         PopupPanel garage = Garage(canvas, nav.garageToggle);
         PopupPanel trophies = Trophies(canvas);
         UnityIAPShop shop = Shop(canvas);
-        nav.panels = new System.Collections.Generic.List<PopupPanel> { garage, trophies, shop.shopPopup.panel };
+        nav.panels = new List<PopupPanel> { garage, trophies, shop.shopPopup.panel };
 
         // Info popups and the loading overlay.
         InfoPopupController info = Add<InfoPopupController>("InfoPopupController", null);

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -16,10 +15,7 @@ sealed class FakeServer : IDisposable
 
     public FakeServer()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
+        Url = "http://127.0.0.1:" + Harness.FreePort() + "/";
         listener.Prefixes.Add(Url);
         listener.Start();
         new Thread(() =>

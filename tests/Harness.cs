@@ -18,11 +18,7 @@ sealed class Harness : IDisposable
 
     public Harness(string firstScene, bool startServer = true)
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Server = new GameServer.Server(port, AppDomain.CurrentDomain.BaseDirectory);
+        Server = new GameServer.Server(FreePort(), AppDomain.CurrentDomain.BaseDirectory);
         if (startServer) Server.Start();
         LoginManager.serverURL = Server.Url;
         LoginManager.assetsURL = Server.Url + "assets/";
@@ -30,6 +26,15 @@ sealed class Harness : IDisposable
         Headless.Out = Log;
         Scenes.Register();
         Restart(firstScene);
+    }
+
+    public static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     /// <summary>

@@ -92,7 +92,7 @@ namespace UnityEngine
         /// <summary>Console output of the running game (Debug.Log and the console's own lines).</summary>
         public static System.IO.TextWriter Out = System.Console.Out;
 
-        internal static string Env(string name, string fallback)
+        public static string Env(string name, string fallback)
         {
             string v = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(v) ? fallback : v;

@@ -206,9 +206,9 @@ namespace UnityEngine
         {
             get
             {
-                string source = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
                 string id = Headless.Env("GAME_DEVICE_ID", null);
                 if (id != null) return id;
+                string source = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
                 using (var sha = System.Security.Cryptography.SHA1.Create())
                 {
                     return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(source)).Select(b => b.ToString("x2")));
