@@ -123,7 +123,7 @@ public class GaragePanelController : MonoBehaviour
 				continue;
 			}
 			
-			deckCardsUIList = deckGrids[i].GetComponentsInChildren<CardInCollectionScript>().ToList();
+			deckCardsUIList = deckGrids[i].GetComponentsInChildren<CardInCollectionScript>(true).ToList();
 			// Every deck grid is padded to 8 slots, and setup[i] is read for each slot, so each
 			// setup needs at least as many entries as its grid has cards.
 			int totalCount = 8 - deckCardsUIList.Count;
@@ -262,9 +262,9 @@ public class GaragePanelController : MonoBehaviour
 	
 	void RefreshLockedCards()
 	{
-		// Re-reads only the active children each time, so views hidden on an earlier refresh are
-		// not reused.
-		lockedCardsUIList = lockedCardsGrid.GetComponentsInChildren<CardInCollectionScript>().ToList();
+		// Re-reads all children each time, hidden ones included, so a refresh while the panel is
+		// closed reuses the views and views hidden on an earlier refresh are reused.
+		lockedCardsUIList = lockedCardsGrid.GetComponentsInChildren<CardInCollectionScript>(true).ToList();
 		
 		int totalCount = CardsFactory.instance.allCardIDList.Count - cardsUIList.Count;
 		if (lockedCardsUIList.Count < totalCount) {

@@ -24,8 +24,7 @@ public class LootInTrophy : MonoBehaviour
                 lootImage.sprite = Resources.Load<Sprite>("cards/" + lootID);
             }
 
-            if (lootImage.sprite == null)
-                lootImage.enabled = false;
+            lootImage.enabled = lootImage.sprite != null;
         }
 
         if (lootCount != null) lootCount.text = "+" + addCount.ToString();

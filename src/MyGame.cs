@@ -175,15 +175,13 @@ public class MyGame : Game
         base.Update();
 
         BattleManager battle = BattleManager.instance;
-        if (!battle.isBattleFinished)
-        {
-            battle.UpdateBattle();
-        }
+        // The timer and oil are written before the update, so the frame that ends the battle shows its final time.
         if (!battle.isBattleFinished)
         {
             int last = Mathf.CeilToInt(Mathf.Max(0f, battle.GetBattleLastTime()));
             Timer.text = string.Format("{0}:{1:00}", last / 60, last % 60);
             bottleSlider.value = battle.GetPlayerOil(playerIndex) / BattleManager.MAX_OIL;
+            battle.UpdateBattle();
         }
         else if (!finishCounted)
         {

@@ -14,7 +14,7 @@ public class OpenTrophyPopup : PopupPanel {
 
 	public void OpenTrophyPanel(Dictionary <string, int> loot)
 	{
-		lootList = lootGrid.GetComponentsInChildren<LootInTrophy>().ToList<LootInTrophy>();
+		lootList = lootGrid.GetComponentsInChildren<LootInTrophy>(true).ToList<LootInTrophy>();
 
 		int count = 0;
 		int c = 0;
@@ -41,6 +41,7 @@ public class OpenTrophyPopup : PopupPanel {
 				c++;
 				// Keys and values are read at the same index, so each row gets a matching pair.
 				lootList[i].SetLoot(loot.Keys.ElementAt(i), loot.Values.ElementAt(i));
+				lootList[i].gameObject.SetActive(true);
 			}
 		}
 		// Rows beyond the loot count are hidden; with empty or null loot all rows are hidden.

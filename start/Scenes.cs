@@ -72,7 +72,6 @@ public class Scenes : Build
         menu.playButton = Button("PlayButton", canvas);
         menu.settingsButton = Button("SettingsButton", canvas);
         menu.soundPanel = Popup<PopupPanel>("SoundPanel", canvas, true);
-        Toggle("SoundToggle", menu.soundPanel).isOn = true;
 
         InterfaceManager ui = Add<InterfaceManager>("InterfaceManager", null);
         GameObject top = Obj("Top", canvas);
@@ -86,8 +85,6 @@ public class Scenes : Build
         ui.padsForRating = Enumerable.Range(0, 5).Select(i => Blank("pad" + i)).ToArray();
         ui.playerName = Add<InputField>("PlayerName", top.transform);
 
-        Button("TutorialButton", canvas, ui.StartTutorialGame);
-
         // Tabs and their panels.
         NavigationButtonsLogic nav = Add<NavigationButtonsLogic>("Navigation", null);
         GameObject tabs = Obj("Tabs", canvas);
@@ -98,7 +95,7 @@ public class Scenes : Build
         nav.toggles = new List<Toggle> { nav.garageToggle, trophiesToggle, nav.shopToggle };
 
         PopupPanel garage = Garage(canvas, nav.garageToggle);
-        PopupPanel trophies = Trophies(canvas);
+        PopupPanel trophies = Trophies(canvas, garage.GetComponentInParent<GaragePanelController>());
         UnityIAPShop shop = Shop(canvas);
         nav.panels = new List<PopupPanel> { garage, trophies, shop.shopPopup.panel };
 
@@ -115,6 +112,16 @@ public class Scenes : Build
             Button("ToGarage", loser, () => { loser.ClosePanel(); nav.garageToggle.isOn = true; }).gameObject,
             Button("ToShop", loser, () => { loser.ClosePanel(); nav.shopToggle.isOn = true; }).gameObject };
         info.purchaseProgressPopup = shop.purchaseProgress;
+        info.journalPopup = Popup<PopupPanel>("JournalPopup", canvas, true);
+        Label("JournalText", info.journalPopup, "Your battles and the game's news are written here.");
+        Button("JournalButton", canvas, () => info.ShowJournalPopup());
+        info.tutorialPopup = Popup<PopupPanel>("TutorialPopup", canvas, true);
+        Label("TutorialPopupText", info.tutorialPopup, "Learn to play in a short battle against a bot.");
+        Button("PlayTutorialButton", info.tutorialPopup, ui.StartTutorialGame);
+        Button("TutorialButton", canvas, () => info.ShowTutorialPopup());
+        info.setNotificationsPopup = Popup<PopupPanel>("NotificationsPopup", canvas, true);
+        Label("NotificationsText", info.setNotificationsPopup, "Turn on notifications to hear when a trophy is ready.");
+        Button("NotificationsButton", menu.soundPanel, () => info.ShowNotificationsPopup());
 
         LoadingAtMainScript loading = Add<LoadingAtMainScript>("LoadingOverlay", canvas);
         loading.progressUpdateSlider = Slider("LoadingSlider", loading);
@@ -146,6 +153,8 @@ public class Scenes : Build
         DynamicContentSizeFitter fitter = body.gameObject.AddComponent<DynamicContentSizeFitter>();
         fitter.fitVertical = true;
         fitter.addSpaceVertical = 40f;
+        panel.onPanelOpened.AddListener(garage.DismissNotifySpot);
+        panel.onPanelOpened.AddListener(garage.ScrollToTheTop);
 
         ScrollSnap snap = Add<ScrollSnap>("DeckPages", body);
         snap.content = (RectTransform)Obj("Pages", snap).transform;
@@ -162,11 +171,6 @@ public class Scenes : Build
         up.gameObject.AddComponent<Image>();
         up.scrollRect = scroll;
         up.visibleDelta = 300f;
-
-        LayoutElement page = Add<LayoutElement>("NewPage", null);
-        Headless.MakePrefab(page.gameObject);
-        Set(Button("AddPage", panel).gameObject.AddComponent<AddElement>(), "layoutElementPrefab", page);
-        Set(Button("RemovePage", panel).gameObject.AddComponent<RemoveElement>(), "layoutElementPrefab", page);
 
         CardInCollectionScript template = CardView("Card", null);
         Headless.MakePrefab(template.gameObject);
@@ -194,7 +198,7 @@ public class Scenes : Build
         return trophy;
     }
 
-    static PopupPanel Trophies(Canvas canvas)
+    static PopupPanel Trophies(Canvas canvas, GaragePanelController garage)
     {
         TrophyManager manager = Add<TrophyManager>("TrophyManager", null);
         PopupPanel panel = Popup<PopupPanel>("TrophiesPanel", canvas);
@@ -208,6 +212,7 @@ public class Scenes : Build
         manager.startTrophyDialogPopup = dialog;
 
         OpenTrophyPopup open = Popup<OpenTrophyPopup>("OpenTrophyPopup", canvas, true);
+        open.onClosePanel.AddListener(garage.RefreshAndSetNotifySpot);
         open.lootGrid = Obj("Loot", open).transform;
         LootInTrophy row = Add<LootInTrophy>("LootRow", null);
         row.lootImage = Add<Image>("LootImage", row);
@@ -247,12 +252,21 @@ public class Scenes : Build
     }
 
     /// <summary>
-    /// A plain scene for the notification bar's example (the game itself never shows it).
+    /// A plain scene for the notification bar's and the ScrollSnap's examples (the game itself never shows them).
     /// </summary>
     static void ExamplesScene()
     {
         Camera();
         Add<GUITexture>("TestBackground", null);
         Add<ExampleScript>("ExampleScript", null);
+
+        Canvas canvas = Add<Canvas>("Canvas", null);
+        ScrollSnap snap = Add<ScrollSnap>("ExamplePages", canvas);
+        snap.content = (RectTransform)Obj("Pages", snap).transform;
+        LayoutElement page = Add<LayoutElement>("NewPage", null);
+        Headless.MakePrefab(page.gameObject);
+        snap.PushLayoutElement(Object.Instantiate(page));
+        Set(Button("AddPage", canvas).gameObject.AddComponent<AddElement>(), "layoutElementPrefab", page);
+        Set(Button("RemovePage", canvas).gameObject.AddComponent<RemoveElement>(), "layoutElementPrefab", page);
     }
 }

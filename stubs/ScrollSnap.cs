@@ -1,5 +1,5 @@
 // Replacement for the UI extension ScrollSnap: the children of its content are pages; a drag past a tenth of a page
-// moves to the next or previous page and onRelease reports the page.
+// moves to the next or previous page and onRelease reports the page. A move made before Start is the page Start shows.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -13,6 +13,7 @@ namespace UnityEngine.UI
         public UnityEvent<int> onRelease = new UnityEvent<int>();
 
         int current;
+        bool started;
 
         public int CurrentIndex { get { return current; } }
 
@@ -20,11 +21,13 @@ namespace UnityEngine.UI
 
         void Start()
         {
+            started = true;
             MoveToIndex(startingIndex, true);
         }
 
         public void MoveToIndex(int index, bool immediate = false)
         {
+            if (!started) startingIndex = index;
             current = Mathf.Max(0, Mathf.Min(index, Pages.childCount - 1));
             if (content != null) content.anchoredPosition = new Vector2(-current * pageWidth * 100f, content.anchoredPosition.y);
         }

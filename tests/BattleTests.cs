@@ -190,6 +190,7 @@ public class BattleTests
             h.Do("wait 2");
             Assert.True(BattleManager.instance.isBattleFinished);
             Assert.Equal("Draw", Harness.Text("Result"));
+            Assert.Equal("0:00", Harness.Text("Timer"));
         }
     }
 
@@ -289,7 +290,7 @@ public class BattleTests
         using (Harness h = new Harness("Menu"))
         {
             h.ToMenu();
-            h.Do("click TutorialButton");
+            h.Do("click TutorialButton", "click PlayTutorialButton");
             Assert.True(h.Until(() => Headless.ActiveScene == "Game" && GameTimer.instance.IsBattleStarted, 10f));
             Assert.Contains("[analytics] Start Tutorial", h.Log.ToString());
             h.Do("drag 0 0 -9.5");

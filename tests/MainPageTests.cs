@@ -1,4 +1,5 @@
 // Main page tests: login, profile, display and name, garage, trophies, tabs and focus, info popups.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -198,13 +199,15 @@ public class MainPageTests
         using (Harness h = new Harness("Menu"))
         {
             h.ToMenu();
-            h.Do("wait 1", "click GarageToggle");
+            h.Do("wait 1");
+            Assert.Equal("5", Harness.Text("BadgeCount"));
+            h.Do("click GarageToggle", "wait 0.6");
+            Assert.Null(Harness.Find("BadgeCount"));
             Deck deck = BaseProfile.instance.playersDeck;
             Assert.Equal(deck.setup[0], CardIds("Deck0"));
             Assert.Equal("4", Harness.Text("AvgCost"));
             Assert.Equal(deck.allAvailableCards.Select(c => c.id).Except(deck.setup[0]).OrderBy(i => i), CardIds("Collection").OrderBy(i => i));
             Assert.Equal(5, CardIds("LockedCards").Length);
-            Assert.Equal("5", Harness.Text("BadgeCount"));
 
             h.Do("drag DeckPages -5 0");
             Assert.Equal(1, BaseProfile.instance.currentSet);
@@ -217,6 +220,22 @@ public class MainPageTests
             Assert.NotNull(Harness.Find("CardInfoPopup"));
             Assert.True(h.Until(() => h.Requests("set_army") == 1));
             lock (h.Server.Log) Assert.Contains(h.Server.Log, l => l.Contains("set_army") && l.Contains("CURRENT=2"));
+        }
+    }
+
+    [Fact]
+    public void OnAFreshDeviceTheGarageOpensOnTheServersCurrentSetup()
+    {
+        using (Harness h = new Harness(null))
+        {
+            string uid = new AMUtils.AMJSONObject(Post(h.Server.Url, "req_login", "DEVICE_ID=" + DeviceId)).GetField("UID").str;
+            Post(h.Server.Url, "set_army", "UID=" + uid + "&CURRENT=3&ITEMS=" + WebUtility.UrlEncode("[[1,2,3,4,5,6,7,9],[1,5,6,8,10,12,13,14],[2,3,4,7,8,9,13,14]]"));
+            h.Restart("Menu");
+            h.ToMenu();
+            h.Do("click GarageToggle");
+            Assert.Equal(2, Harness.Find<ScrollSnap>("DeckPages").CurrentIndex);
+            h.Do("drag DeckPages 5 0");
+            Assert.Equal(1, BaseProfile.instance.currentSet);
         }
     }
 
@@ -244,9 +263,37 @@ public class MainPageTests
             Assert.Equal(cards + 6, BaseProfile.instance.playersDeck.allAvailableCards.Sum(c => c.count));
             Assert.Equal("+40", Harness.Find("Loot").GetComponentsInChildren<Text>()[1].text);
 
+            // Closing the loot refreshes the garage and its badge; a second chest lists its own rows only.
+            h.Do("click CloseOpenTrophyPopup", "wait 1");
+            GaragePanelController garage = GaragePanelController.instance;
+            Assert.All(garage.GetComponentsInChildren<CardInCollectionScript>(true).Where(c => c.countText.text != ""),
+                c => Assert.StartsWith(BaseProfile.instance.playersDeck.GetCardCount(c.id) + "/", c.countText.text));
+            Assert.Equal(5, garage.lockedCardsGrid.GetComponentsInChildren<CardInCollectionScript>(true).Count(c => c.gameObject.activeSelf));
+            Assert.Equal(garage.collectionGrid.GetComponentsInChildren<CardInCollectionScript>(true).Count(c => c.isUpgradable).ToString(), Harness.Text("BadgeCount"));
+            h.Do("click Slot5Button", "wait 1");
+            Assert.Equal(30 + 15 + 3, Harness.Find("Loot").GetComponentsInChildren<Text>().Sum(t => int.Parse(t.text)));
+
             h.Do("wait 20");
             Assert.Equal(TrophyObject.ProgressStatus.Ready, TrophyManager.instance.slotTrophy[0].status);
             Assert.Equal("1h. 2m.", TrophyManager.TimeToString(3725));
+        }
+    }
+
+    [Fact]
+    public void LootRowsAreReusedShownAgainAndShowTheirImageWhenTheSpriteIsFound()
+    {
+        using (Harness h = new Harness("Menu"))
+        {
+            h.ToMenu();
+            OpenTrophyPopup popup = TrophyManager.instance.openTrophyPopup;
+            popup.OpenTrophyPanel(new Dictionary<string, int> { { "metal", 1 }, { "2", 2 } });
+            popup.ClosePanel();
+            popup.OpenTrophyPanel(new Dictionary<string, int> { { "3", 3 } });
+            popup.ClosePanel();
+            popup.OpenTrophyPanel(new Dictionary<string, int> { { "4", 4 }, { "5", 5 } });
+            LootInTrophy[] rows = popup.lootGrid.GetComponentsInChildren<LootInTrophy>();
+            Assert.Equal(new[] { "+4", "+5" }, rows.Select(r => r.lootCount.text));
+            Assert.All(rows, r => Assert.True(r.lootImage.enabled));
         }
     }
 
@@ -312,6 +359,22 @@ public class MainPageTests
             h.Restart("Menu");
             h.ToMenu();
             Assert.Null(Harness.Find("UpgradeLoserPopup"));
+        }
+    }
+
+    [Fact]
+    public void TheJournalAndNotificationsPopupsOpenFromTheirButtonsAndClose()
+    {
+        using (Harness h = new Harness("Menu"))
+        {
+            h.ToMenu();
+            h.Do("click JournalButton");
+            Assert.NotNull(Harness.Find("JournalPopup"));
+            h.Do("click CloseJournalPopup", "click SettingsButton", "click NotificationsButton");
+            Assert.Null(Harness.Find("JournalPopup"));
+            Assert.NotNull(Harness.Find("NotificationsPopup"));
+            h.Do("click CloseNotificationsPopup");
+            Assert.Null(Harness.Find("NotificationsPopup"));
         }
     }
 }

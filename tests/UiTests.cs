@@ -31,7 +31,7 @@ public class UiTests
     }
 
     [Fact]
-    public void TheGaragesScrollListFitsItsContentShowsItsUpButtonPastItsDeltaAndPushesAndPopsPages()
+    public void TheGaragesScrollListFitsItsContentShowsItsUpButtonPastItsDeltaAndOpensAtItsTop()
     {
         using (Harness h = new Harness("Menu"))
         {
@@ -47,11 +47,21 @@ public class UiTests
             Assert.Equal(0f, ((RectTransform)Harness.Find("ScrollBody").transform).anchoredPosition.y);
             Assert.False(up.interactable);
 
-            Transform pages = Harness.Find("Pages").transform;
-            h.Do("click AddPage");
-            Assert.Equal(4, pages.childCount);
-            h.Do("click RemovePage");
+            h.Do("drag GarageScroll 0 4", "click MainToggle", "click GarageToggle");
+            Assert.Equal(0f, ((RectTransform)Harness.Find("ScrollBody").transform).anchoredPosition.y);
+        }
+    }
+
+    [Fact]
+    public void TheExamplesPageButtonsPushAndPopPagesOfTheirOwnScrollSnap()
+    {
+        using (Harness h = new Harness("Examples"))
+        {
+            Transform pages = Harness.Find("ExamplePages/Pages").transform;
+            h.Do("click AddPage", "click AddPage");
             Assert.Equal(3, pages.childCount);
+            h.Do("click RemovePage");
+            Assert.Equal(2, pages.childCount);
         }
     }
 
