@@ -262,8 +262,8 @@ public class GaragePanelController : MonoBehaviour
 	
 	void RefreshLockedCards()
 	{
-		// Re-reads all children each time, hidden ones included, so a refresh while the panel is
-		// closed reuses the views and views hidden on an earlier refresh are reused.
+		// Re-reads all children each time, hidden ones included, so views hidden on an earlier
+		// refresh, or under the closed panel, are reused.
 		lockedCardsUIList = lockedCardsGrid.GetComponentsInChildren<CardInCollectionScript>(true).ToList();
 		
 		int totalCount = CardsFactory.instance.allCardIDList.Count - cardsUIList.Count;
