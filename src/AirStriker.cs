@@ -120,7 +120,7 @@ public class AirStriker : Troops {
 		if (LeanTween.isTweening (selfSprite.gameObject)) {
 			LeanTween.cancel (selfSprite.gameObject);
 		}
-		LeanTween.rotateZ (selfSprite.gameObject, selfSprite.transform.rotation.z, delay);
+		LeanTween.rotateZ (selfSprite.gameObject, selfSprite.transform.rotation.eulerAngles.z, delay);
 	}
 
 	/// <summary>

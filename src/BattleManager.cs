@@ -904,12 +904,12 @@ public class BattleManager
 
     
     /// <summary>
-    /// Weights are rebuilt only when more than 0.03 of global time has passed since the last
+    /// Weights are rebuilt only when more than 30 ms of global time have passed since the last
     /// rebuild, or on first use.
     /// </summary>
     private bool isWeightsTimeout()
     {
-        return (lastWeightUpdateTime < 0) || (_gameTimer.GetGlobalTimeMs() - lastWeightUpdateTime > 0.03f);
+        return (lastWeightUpdateTime < 0) || (_gameTimer.GetGlobalTimeMs() - lastWeightUpdateTime > 30);
     }
     
     /// <summary>

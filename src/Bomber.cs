@@ -17,7 +17,7 @@ public class Bomber : Troops {
 		Destroyable enemy;
 
 		for (int i = 0; i<enemies.Count; ++i){
-			if (BattleManager.instance.MatchTargetAndType(unitInfo.cardInfo.target, enemies[i].cardInfo.type) && enemies[i] != null){
+			if (enemies[i] != null && BattleManager.instance.MatchTargetAndType(unitInfo.cardInfo.target, enemies[i].cardInfo.type)){
 				enemy = enemies[i].unit as Destroyable;				
 				if (enemy != null && enemy.isAvailable) {
 					enemy.MakeDamage((int)(damage * BattleManager.instance.DamageFactor(unitInfo.playerIndex, unitInfo.cardInfo.country)));

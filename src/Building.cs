@@ -22,8 +22,8 @@ public class Building : Destroyable {
 		base.Update();
 		
 		if (isAvailable && isAlive) {
-			// Lifetime is measured in global milliseconds from the unit's birth time.
-			if (GameTimer.instance.GetGlobalTimeMs() - unitInfo.bornGlobalTimeMs > lifeTime) {
+			// Lifetime is in seconds, measured in global milliseconds from the unit's birth time.
+			if (GameTimer.instance.GetGlobalTimeMs() - unitInfo.bornGlobalTimeMs > lifeTime * 1000) {
 				KillUnit(1);
 			}
 		}

@@ -415,7 +415,7 @@ public class CardInfo
         public int lifetime {get{return _lifetime;}}
         public float exit_time {get{return _exit_time;}}
 			
-		public string ToString()
+		public override string ToString()
 			{
 				string str =  "Card id:"+_id 
 					+" "+ _name
@@ -443,7 +443,7 @@ public class CardInfo
 				if(_spawn_unit!=string.Empty) str +=" spawn_unit:"+_spawn_unit;
 				if(_spawn_level>0) str +=" spwan_level:"+_spawn_level;
 				if(_spawn_time>0) str +=" spwan_time:"+_spawn_time;
-				if(_spawn_count>0) str +=" spwan_time:"+_spawn_count;
+				if(_spawn_count>0) str +=" spawn_count:"+_spawn_count;
 				if(_lifetime>0) str +=" lifetime:"+_lifetime;
 				
 				return str;

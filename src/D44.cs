@@ -12,7 +12,7 @@ public class D44 : Tower {
 		deathSound.Add(NTSound.GetSound("TowerKill1"));
 		deathSound[0].audioSource.loop = false;
 		deathSound.Add(NTSound.GetSound("TowerKill2"));
-		deathSound[0].audioSource.loop = false;
+		deathSound[1].audioSource.loop = false;
 		
 		base.Start ();
 	}

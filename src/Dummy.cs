@@ -92,9 +92,9 @@ public class Dummy : Main
             yield return null;
         }
 
-        // A valid scene goes through SceneManager; anything else is taken from the asset bundle
-        // named in PlayerPrefs.
-        if (UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneToLoad).IsValid())
+        // A scene in the build goes through SceneManager; anything else is taken from the asset
+        // bundle named in PlayerPrefs.
+        if (Application.CanStreamedLevelBeLoaded(sceneToLoad))
         {
             AsyncOperation asyncOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneToLoad);
             while(!asyncOperation.isDone)

@@ -46,8 +46,8 @@ public class GameTimer
 		public void SynchronizeTime(double utcServerTimeMs)
 			{
 				_globalTimeOffset = utcServerTimeMs;
-				// realtimeSinceStartup is in seconds while the server time is in ms, and the code
-				// adds them as they are.
+				// realtimeSinceStartup is in seconds while the server time is in ms, so readings
+				// scale the local seconds by 1000.
 				_localTimeOffset = Time.realtimeSinceStartup;
 			}
 		
@@ -56,7 +56,7 @@ public class GameTimer
 		
 		public double GetGlobalTimeMs()
 			{
-				return _globalTimeOffset + (Time.realtimeSinceStartup - _localTimeOffset);
+				return _globalTimeOffset + (Time.realtimeSinceStartup - _localTimeOffset) * 1000;
 			}
 				
 		
@@ -68,7 +68,7 @@ public class GameTimer
 					{
 						// Turns the server start time into a local clock value; false when no sync
 						// has been done yet.
-						_battleStartTime = _localTimeOffset + (float)(utcServerStartTimeMs - _globalTimeOffset);
+						_battleStartTime = _localTimeOffset + (float)((utcServerStartTimeMs - _globalTimeOffset) / 1000);
 						
 						return true;
 					}
@@ -106,7 +106,7 @@ public class GameTimer
 		{
 			if(IsBattleStarted)
 			{
-				return (_globalTimeOffset+(_battleStartTime - _localTimeOffset+anyBattleTimeMs));
+				return (_globalTimeOffset+(_battleStartTime - _localTimeOffset+anyBattleTimeMs) * 1000);
 			}
 			else return -1;
 		}

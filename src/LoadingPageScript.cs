@@ -161,16 +161,18 @@ public class LoadingPageScript : MonoBehaviour
                 int sVersion = 0;
                 int cVersion = 0;
 
-                // Only major and minor are compared, each server part must be at most the
-                // client's, and both strings need the same number of parts; e.g. server "0.3.9"
-                // and client "0.3.3" pass, server "0.4.0" fails, "0.3" against "0.3.3" fails.
+                // Only major and minor are compared: the server's major must be at most the
+                // client's, and on the same major so must its minor; both strings need the same
+                // number of parts. E.g. server "0.3.9" and client "0.3.3" pass, server "0.4.0"
+                // fails, server "0.4.0" and client "1.2.0" pass, "0.3" against "0.3.3" fails.
                 if (serverVersion.Length == clientVersion.Length && serverVersion.Length > 1 &&
                     int.TryParse(serverVersion[0], out sVersion) &&
                     int.TryParse(clientVersion[0], out cVersion) &&
                     sVersion <= cVersion &&
+                    (sVersion < cVersion ||
                     int.TryParse(serverVersion[1], out sVersion) &&
                     int.TryParse(clientVersion[1], out cVersion) &&
-                    sVersion <= cVersion)
+                    sVersion <= cVersion))
                     isClientAllowed = true;
             }
 

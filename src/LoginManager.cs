@@ -225,6 +225,7 @@ public class LoginManager : MonoBehaviour
             }
             AnalytiAll.EventManager.LogEvent("Change Player Name", Main.toDictionary("new name", _name));
         }
+        www.Dispose();
     }
 
     /// <summary>

@@ -18,8 +18,7 @@ public class Moto_troops : Troops
 		this.deathSound.Add(NTSound.GetSound("moto_troops1Kill"));
 		this.deathSound[0].audioSource.loop = false;
 		this.deathSound.Add(NTSound.GetSound("moto_troops2Kill"));
-		// Sets loop again on index 0; the second death sound's loop is left as loaded.
-		this.deathSound[0].audioSource.loop = false;
+		this.deathSound[1].audioSource.loop = false;
 
 		base.Start();
 	}

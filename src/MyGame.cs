@@ -110,7 +110,7 @@ public class MyGame : Game
         }
 
         army = new Army(PlayerCards());
-        BattleManager.instance.StartBattle(GameTimer.instance.GetGlobalTimeMs() + BattleManager.BATTLE_DELAY, army,
+        BattleManager.instance.StartBattle(GameTimer.instance.GetGlobalTimeMs() + BattleManager.BATTLE_DELAY * 1000, army,
             BaseProfile.instance.uniqueid ?? "player", "bot");
         SetTowers();
 

@@ -14,7 +14,7 @@ public class Notification : MonoBehaviour
 
   private float position_y;
 
-  public float box_width = Screen.width;
+  public float box_width;
 
   public GUISkin notificationSkin;
 
@@ -28,6 +28,11 @@ public class Notification : MonoBehaviour
 
   public int id;
 
+
+  void Awake()
+  {
+    box_width = Screen.width;
+  }
 
   void Start()
   {

@@ -32,6 +32,7 @@ public class NotifySpotScript : MonoBehaviour
 		gameObject.SetActive(true);
 		text.text = count.ToString();
 
+		LeanTween.cancel(gameObject);
 		LeanTween.value(gameObject, (float value) =>
 		{
 			thisCanvasGroup.alpha = value;

@@ -27,12 +27,11 @@ public class PathFinder{
     int scale = 2;
     
     /// <summary>
-    /// rows and cols use the default scale 2 before sizeScale is assigned, while field lookups use
-    /// the new scale.
+    /// rows and cols are the field size refined by sizeScale, the scale that field lookups use.
     /// </summary>
     public PathFinder(int sizeR, int sizeC, int[,] field, int sizeScale){
-        rows = sizeR*scale;
-        cols = sizeC*scale;
+        rows = sizeR*sizeScale;
+        cols = sizeC*sizeScale;
         // MAX serves as the infinity cost, so path costs must stay under rows*cols.
         MAX = rows*cols;
         scale = sizeScale;

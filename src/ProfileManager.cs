@@ -615,6 +615,10 @@ public class ProfileManager : MonoBehaviour
 					needSetSetups = true;
 				}
 			}
+			else
+			{
+				needSetSetups = true;
+			}
 		}
 
 		if (needSetSetups)
@@ -739,6 +743,7 @@ public class ProfileManager : MonoBehaviour
 		{
 			Debug.Log(www.error);
 		}
+		www.Dispose();
 	}
 
 	void OnDestroy()

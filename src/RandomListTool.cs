@@ -10,9 +10,8 @@ static class RandomListTool
 	static Random _random;
 	static RandomListTool()
 	{
-		// The seed is only the millisecond part of the clock, so there are just 1000 possible
-		// sequences.
-		_random = new Random(System.DateTime.Now.Millisecond);
+		// Seeded from the system clock's tick count.
+		_random = new Random();
 	}
 
 	public static List<string> RandomizeStrings(List<string> arr)

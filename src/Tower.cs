@@ -103,6 +103,7 @@ public class Tower : Destroyable
 				}else
 				if(Vector2.Distance(unitInfo.position, activeTarget.position) <= range*BattleManager.instance.RangeFactor(unitInfo.playerIndex, unitInfo.cardInfo.country) + 0.5f)
 				{
+					CancelInvoke("AnimationStop");
 					this.rotate();
 
 					// Fires once the timer reaches the scaled hit_speed, then starts over from

@@ -304,7 +304,7 @@ public class Troops : Destroyable
             // Health bar and level icon are raised by the sprite height so they sit above the
             // unit.
             slider.transform.localPosition = new Vector2(slider.transform.localPosition.x, slider.transform.localPosition.y + selfSprite.sprite.bounds.size.y);
-            imageLevel.transform.localPosition = new Vector2(slider.transform.localPosition.x, slider.transform.localPosition.y +selfSprite.sprite.bounds.size.y);
+            imageLevel.transform.localPosition = new Vector2(imageLevel.transform.localPosition.x, imageLevel.transform.localPosition.y +selfSprite.sprite.bounds.size.y);
         }
     }
 
@@ -405,7 +405,7 @@ public class Troops : Destroyable
             {
                 stepDistance = Vector2.Distance(startPos, path[0]);
 
-                tmp = path[0] - unitInfo.position;
+                tmp = path[0] - startPos;
                 stepDirection = Mathf.Atan2(tmp.y, tmp.x);
                 // Going past a waypoint consumes it and allows a replan, but only if at least 0.5
                 // has passed since the last one.
@@ -421,8 +421,8 @@ public class Troops : Destroyable
                 }
                 else
                 {
-                    unitInfo.position.x = startPos.x + speedFinal * deltaTime * Mathf.Cos(stepDirection);
-                    unitInfo.position.y = startPos.y + speedFinal * deltaTime * Mathf.Sin(stepDirection);
+                    unitInfo.position.x = startPos.x + curDistance * Mathf.Cos(stepDirection);
+                    unitInfo.position.y = startPos.y + curDistance * Mathf.Sin(stepDirection);
                 }
 
                 // Only the leftover distance carries over to the next waypoint.

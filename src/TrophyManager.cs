@@ -137,8 +137,7 @@ public class TrophyManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// isInitialised is set before the timestamp is parsed, so a bad first timestamp still counts
-	/// as initialised, and later values go through SyncTime.
+	/// A bad first timestamp leaves isInitialised false, so the next value initialises again.
 	/// </summary>
 	void Initialise () {
 		isInitialised = true;
@@ -147,6 +146,7 @@ public class TrophyManager : MonoBehaviour {
 		if (!long.TryParse (serverTimeStamp, out serverTime)) {
 			AnalytiAll.EventManager.LogEvent ("TrophyManager.cs Error", Main.toDictionary ("bad server_time string", serverTimeStamp));
 			InfoPopupController.ThrowUnknownError (false);
+			isInitialised = false;
 			return;
 		}
 		serverTime /= 1000;

@@ -208,8 +208,9 @@ public class Unit: MonoBehaviour {
 
             if (timer < 0)
             {
-                // fillAmount and the arrow expect the remaining time, negated to be positive.
-                updateExitTimer(-timer);
+                // fillAmount and the arrow expect the remaining time in seconds, negated to be
+                // positive.
+                updateExitTimer(-timer / 1000);
             }
             else
             {

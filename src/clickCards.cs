@@ -40,11 +40,15 @@ public class clickCards : MonoBehaviour {
         if (go)
         {
             // While oil is short, the load overlay covers the missing share: cost 5 with 2 oil
-            // gives a scale of 0.6.
+            // gives a scale of 0.6. With enough oil it is cleared.
             if (info.cost > BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex))
             {
                 z = BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) < info.cost ? BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) : info.cost;
                 load.transform.localScale = new Vector2(1, 1f - (z / (float)info.cost));
+            }
+            else
+            {
+                load.transform.localScale = new Vector2(1, 0);
             }
         }
     }

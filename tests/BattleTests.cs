@@ -44,6 +44,8 @@ public class BattleTests
             Assert.True(path.Count > 1);
             Assert.True(Vector2.Distance(path.Last(), BattleManager.PLAYER2_MAIN_TOWER) <= 2f);
             Assert.All(path.Where(p => Mathf.RoundToInt(p.y) == 14), p => Assert.Equal(0, MyGame.instance.battlefield[14, (int)p.x]));
+            PathFinder coarse = new PathFinder(BattleManager.FIELD_SIZE.r, BattleManager.FIELD_SIZE.c, MyGame.instance.battlefield, 1);
+            Assert.Equal(MyGame.instance.battlefield[28, 20], coarse.map[28][20]);
         }
     }
 
@@ -60,12 +62,15 @@ public class BattleTests
             Assert.Equal(army.cards[4].id.ToString(), MyGame.instance.fiveCard.sprite.name);
             Assert.Equal("3:00", Harness.Text("Timer"));
             Assert.Equal(5f, Oil(), 0);
+            double global = GameTimer.instance.GetGlobalTimeMs();
             h.Do("wait 4");
             Assert.Equal(6f, Oil(), 0);
+            Assert.InRange(GameTimer.instance.GetGlobalTimeMs() - global, 3950, 4050);
             Assert.Equal("2:56", Harness.Text("Timer"));
             h.Do("wait 30");
             Assert.Equal(10f, Oil(), 3);
             Assert.Equal(1f, Harness.Find<Slider>("Oil").value, 3);
+            Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(0f, Harness.Find<clickCards>(i.ToString()).load.transform.localScale.y));
 
             Jump(90f);
             h.Do("drag 0 0 -3");
@@ -249,10 +254,13 @@ public class BattleTests
             UnitInfo plane = Spawn(0, "il2", 10f, 16f)[0];
             Assert.True(h.Until(() => Vector2.Distance(plane.position, target.position) <= 2.05f, 10f));
             List<Vector2> track = new List<Vector2>();
+            AirStriker striker = (AirStriker)plane.unit;
             for (int i = 0; i < 30; i++)
             {
                 h.Do("wait 0.1");
                 track.Add(plane.position);
+                float turn = striker.selfShadow.transform.rotation.eulerAngles.z - striker.selfSprite.transform.rotation.eulerAngles.z;
+                Assert.Equal(0f, (turn + 540f) % 360f - 180f, 0);
             }
             Assert.All(track, p => Assert.InRange(Vector2.Distance(p, target.position), 1.5f, 2.1f));
             Assert.True(Vector2.Distance(track.First(), track.Last()) > 1f);

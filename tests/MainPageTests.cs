@@ -127,8 +127,10 @@ public class MainPageTests
         return fake;
     }
 
-    [Fact]
-    public void WithoutServerSetupsAndTablesTheSetupsAreGeneratedAndTheTablesComeWithTheGame()
+    [Theory]
+    [InlineData(null)]
+    [InlineData("{\"current\": 1}")]
+    public void WithoutServerSetupsAndTablesTheSetupsAreGeneratedAndTheTablesComeWithTheGame(string army)
     {
         using (Harness h = new Harness(null))
         {
@@ -138,6 +140,7 @@ public class MainPageTests
                 + "], \"items\": " + new AMUtils.AMJSONObject(cards).GetField("items") + ", \"trophy\": {\"server_time\": \"1700000000000\", \"items\": []}}";
             using (FakeServer fake = ProfileServer(profile))
             {
+                if (army != null) fake.Replies["get_army"] = army;
                 h.Restart("Menu");
                 h.ToMenu();
                 Deck deck = BaseProfile.instance.playersDeck;
@@ -220,6 +223,13 @@ public class MainPageTests
             Assert.NotNull(Harness.Find("CardInfoPopup"));
             Assert.True(h.Until(() => h.Requests("set_army") == 1));
             lock (h.Server.Log) Assert.Contains(h.Server.Log, l => l.Contains("set_army") && l.Contains("CURRENT=2"));
+
+            // Shown again while it still fades out, the badge stays.
+            GaragePanelController.instance.notifySpot.Appear(2);
+            GaragePanelController.instance.DismissNotifySpot();
+            GaragePanelController.instance.notifySpot.Appear(3);
+            h.Do("wait 0.6");
+            Assert.Equal("3", Harness.Text("BadgeCount"));
         }
     }
 

@@ -195,6 +195,11 @@ namespace UnityEngine
         {
             Headless.Out.WriteLine("OpenURL: " + url);
         }
+
+        /// <summary>
+        /// True for a scene the start registered as part of the build; scenes that come in an asset bundle are not.
+        /// </summary>
+        public static bool CanStreamedLevelBeLoaded(string levelName) { return Headless.HasScene(levelName, false); }
     }
 
     public static class SystemInfo

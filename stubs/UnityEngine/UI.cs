@@ -76,9 +76,9 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
 
         /// <summary>
-        /// True for a scene the start registered as part of the build; scenes that come in an asset bundle are not.
+        /// True for the loaded scene only, as GetSceneByName finds loaded scenes alone.
         /// </summary>
-        public bool IsValid() { return Headless.HasScene(name, false); }
+        public bool IsValid() { return name != null && name == Headless.ActiveScene; }
     }
 
     public static class SceneManager
