@@ -74,11 +74,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-
-        /// <summary>
-        /// True for the loaded scene only, as GetSceneByName finds loaded scenes alone.
-        /// </summary>
-        public bool IsValid() { return name != null && name == Headless.ActiveScene; }
     }
 
     public static class SceneManager
@@ -93,7 +88,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() { return new Scene { name = Headless.ActiveScene }; }
-        public static Scene GetSceneByName(string name) { return new Scene { name = name }; }
     }
 }
 
