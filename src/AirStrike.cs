@@ -17,7 +17,7 @@ public class AirStrike : Support {
 		set {_supportGo = value;}
 	}
 	
-	int x;
+	int bombsDropped;
 	
 	/// <summary>
 	/// Sounds are replaced before base.Start, so the base setup sees these clips.
@@ -59,22 +59,22 @@ public class AirStrike : Support {
 	/// bomb and effect; the fifth call drops the main bomb.
 	/// </summary>
 	protected override void doEffect (){
-		if (x < 4) {
+		if (bombsDropped < 4) {
 			float randx = Random.Range (-0.45f, 0.45f);
 			float randy = Random.Range (-0.45f, 0.45f);
-			// Copied so each tween callback keeps its own index after x is incremented.
-			int xChange = x;
-			bombs[xChange].transform.position = new Vector2(bombs[xChange].transform.position.x + randx, bombs[xChange].transform.position.y + randy);
-			bombs[xChange].GetComponent<SpriteRenderer>().enabled = true;
-			Efbombs[xChange].Stop();
+			// Copied so each tween callback keeps its own index after bombsDropped is incremented.
+			int bombIndex = bombsDropped;
+			bombs[bombIndex].transform.position = new Vector2(bombs[bombIndex].transform.position.x + randx, bombs[bombIndex].transform.position.y + randy);
+			bombs[bombIndex].GetComponent<SpriteRenderer>().enabled = true;
+			Efbombs[bombIndex].Stop();
 			
 			moveSound [0].Play ();
-			LeanTween.scale(bombs[xChange], new Vector2(0.5f,0.5f), 1f).onComplete = () => {
+			LeanTween.scale(bombs[bombIndex], new Vector2(0.5f,0.5f), 1f).onComplete = () => {
 				attackSound [0].Play ();
-				bombs[xChange].GetComponent<SpriteRenderer>().enabled = false;
-				Efbombs[xChange].Play();
+				bombs[bombIndex].GetComponent<SpriteRenderer>().enabled = false;
+				Efbombs[bombIndex].Play();
 			};
-			x++;
+			bombsDropped++;
 			float time = Random.Range (0.1f, 0.35f);
 			Invoke ("doEffect", time);
 		}

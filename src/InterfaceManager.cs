@@ -43,15 +43,15 @@ public class InterfaceManager : MonoBehaviour
 			// Listeners are replaced on every update so edits don't stack handlers.
 			playerName.onEndEdit.RemoveAllListeners();
 			playerName.onEndEdit.AddListener(
-				arg0 =>
+				newName =>
 				{
 					// An empty name is rejected and the stored name is put back.
-					if (string.IsNullOrEmpty(arg0)) {
+					if (string.IsNullOrEmpty(newName)) {
 						playerName.text = BaseProfile.instance.playerName;
 						return;
 					}
-					BaseProfile.instance.playerName = arg0;
-					StartCoroutine(LoginManager.SetPlayerName(arg0));
+					BaseProfile.instance.playerName = newName;
+					StartCoroutine(LoginManager.SetPlayerName(newName));
 				});
 		}
 		

@@ -69,13 +69,13 @@ public class LoadingAtMainScript : MonoBehaviour {
 	
 	IEnumerator PreloadPanels()
 	{
-		int mI = panelsToPreload.Length;
+		int panelCount = panelsToPreload.Length;
 		
 		// Opening each panel once and closing it lets its first real open happen without a
 		// first-time cost. The overlay destroys itself after the last panel.
 		yield return new WaitForFixedUpdate();
 		
-		for (int i=0; i<mI; i++) {
+		for (int i=0; i<panelCount; i++) {
 			if (panelsToPreload[i] == null) {
 				continue;
 			}

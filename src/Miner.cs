@@ -40,15 +40,15 @@ public class Miner : Support
 	{
 		base.doEffect();
 
-		Destroyable tower;
+		Destroyable enemy;
 
 		for(int k = 0; k < enemies.Count; k++)
 		{
 			// Enemies that are not Destroyable take no damage.
-			tower = enemies[k].unit as Destroyable;
+			enemy = enemies[k].unit as Destroyable;
 
-			if(tower != null && tower.isAvailable)
-				tower.MakeDamage((int)((float)damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, this.unitInfo.cardInfo.country)));
+			if(enemy != null && enemy.isAvailable)
+				enemy.MakeDamage((int)((float)damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, this.unitInfo.cardInfo.country)));
 		}
 
 		// The 2 second delay leaves time for the blast particles and sound.

@@ -58,8 +58,8 @@ public class NavigationButtonsLogic : MonoBehaviour
         {
             // Copied per iteration so each closure keeps its own index.
             int ind = i;
-            toggles[ind].onValueChanged.AddListener(delegate(bool arg0) {
-                if (arg0)
+            toggles[ind].onValueChanged.AddListener(delegate(bool isOn) {
+                if (isOn)
                 {
                     if (toggles[ind].interactable)
                         NTSound.PlayOneShot("scene");
@@ -83,8 +83,8 @@ public class NavigationButtonsLogic : MonoBehaviour
                 }
             });
         }
-        mainScreenToggle.onValueChanged.AddListener(delegate(bool arg0) {
-            if (arg0)
+        mainScreenToggle.onValueChanged.AddListener(delegate(bool isOn) {
+            if (isOn)
             {
                 if (mainScreenToggle.interactable)
                         NTSound.PlayOneShot("scene");
@@ -104,8 +104,8 @@ public class NavigationButtonsLogic : MonoBehaviour
 
         if (shopToggle != null)
         {
-            shopToggle.onValueChanged.AddListener(delegate(bool arg0) {
-                if (arg0)
+            shopToggle.onValueChanged.AddListener(delegate(bool isOn) {
+                if (isOn)
                 {
                     AnalytiAll.EventManager.InappShopButtonClick();
                 }
@@ -135,16 +135,16 @@ public class NavigationButtonsLogic : MonoBehaviour
         }
         else
         {
-            float inFocus = Time.realtimeSinceStartup - outOfFocus;
+            float timeAway = Time.realtimeSinceStartup - outOfFocus;
             // After 120 s or more away the active scene is reloaded; shorter gaps are added in
             // whole seconds to the trophy clock.
-            if (inFocus > 120f && !ignoreFocusLoss) // выход из игры после потерятия фокуса на 2 и больше минуты
+            if (timeAway > 120f && !ignoreFocusLoss) // выход из игры после потерятия фокуса на 2 и больше минуты
             {
                 UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             }
             else
             {
-                TrophyManager.instance.localTime += (long) inFocus;
+                TrophyManager.instance.localTime += (long) timeAway;
             }
             outOfFocus = 0;
         }

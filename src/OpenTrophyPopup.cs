@@ -17,7 +17,7 @@ public class OpenTrophyPopup : PopupPanel {
 		lootList = lootGrid.GetComponentsInChildren<LootInTrophy>(true).ToList<LootInTrophy>();
 
 		int count = 0;
-		int c = 0;
+		int shownCount = 0;
 		if (loot != null && loot.Count > 0)
 		{
 			count = loot.Count - lootList.Count;
@@ -28,27 +28,27 @@ public class OpenTrophyPopup : PopupPanel {
 					LootInTrophy li = Instantiate(lootSpacer);
 					li.transform.SetParent(lootGrid);
 					li.transform.localScale = Vector3.one;
-					Vector3 scale = li.transform.localPosition;
+					Vector3 position = li.transform.localPosition;
 					// Z is zeroed after reparenting so new rows sit flat in the grid.
-					scale.z = 0f;
-					li.transform.localPosition = scale;
+					position.z = 0f;
+					li.transform.localPosition = position;
 					lootList.Add(li);
 				}
 			}
 			count = loot.Count;
 			for (int i = 0; i < count; i++)
 			{
-				c++;
+				shownCount++;
 				// Keys and values are read at the same index, so each row gets a matching pair.
 				lootList[i].SetLoot(loot.Keys.ElementAt(i), loot.Values.ElementAt(i));
 				lootList[i].gameObject.SetActive(true);
 			}
 		}
 		// Rows beyond the loot count are hidden; with empty or null loot all rows are hidden.
-		if (c < lootList.Count)
+		if (shownCount < lootList.Count)
 		{
 			count = lootList.Count;
-			for (int i = c; i < count; i++)
+			for (int i = shownCount; i < count; i++)
 			{
 				lootList[i].gameObject.SetActive(false);
 			}

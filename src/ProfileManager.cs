@@ -400,20 +400,20 @@ public class ProfileManager : MonoBehaviour
 			{
 				if (jobj[i].HasFields(requiredFields))
 				{
-					string bory = jobj[i].GetField("type").str;
+					string itemType = jobj[i].GetField("type").str;
 					int cost = (int)jobj[i].GetField("cost").n;
 					// For CARD entries, cost is a multiplier on the card's own shop cost. For
 					// example, type "CARD12" with cost 3 gives 3 * GetCardShopCost(12). int.Parse
 					// throws if the type has no digits.
-					if (bory.Contains("CARD"))
+					if (itemType.Contains("CARD"))
 					{
-						int id = int.Parse(new string(bory.Where(char.IsDigit).ToArray()));
+						int id = int.Parse(new string(itemType.Where(char.IsDigit).ToArray()));
 						cost = cost * BaseProfile.instance.playersDeck.GetCardShopCost(id);
 					}
 
 					ShopBalance.AddString(
 						(int)jobj[i].GetField("id").n,
-						bory,
+						itemType,
 						cost,
 						(int)jobj[i].GetField("count").n,
 						jobj[i].GetField("cost_type").str
@@ -442,8 +442,8 @@ public class ProfileManager : MonoBehaviour
 					AnalytiAll.EventManager.LogEvent("Profile Loading Error - Bad JSON",
 						Main.toDictionary("bad json (trophy_info field is not an Array) - use local)", jobj.ToString()));
 
-					TextAsset localShopData = Resources.Load<TextAsset>("trophy_info");
-					jobj = new AMUtils.AMJSONObject(localShopData.text, false);
+					TextAsset localTrophyData = Resources.Load<TextAsset>("trophy_info");
+					jobj = new AMUtils.AMJSONObject(localTrophyData.text, false);
 				}
 			}
 			else
@@ -451,8 +451,8 @@ public class ProfileManager : MonoBehaviour
 				AnalytiAll.EventManager.LogEvent("Profile Loading Error - Bad JSON",
 					Main.toDictionary("bad json (no trophy_info field) - use local", jorg.ToString()));
 
-				TextAsset localShopData = Resources.Load<TextAsset>("trophy_info");
-				jobj = new AMUtils.AMJSONObject(localShopData.text, false);
+				TextAsset localTrophyData = Resources.Load<TextAsset>("trophy_info");
+				jobj = new AMUtils.AMJSONObject(localTrophyData.text, false);
 			}
 
 			requiredFields = new[] { "trophy_id", "cards_count" };

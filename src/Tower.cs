@@ -34,21 +34,21 @@ public class Tower : Destroyable
 	{
 		// Start distance larger than any field distance, so the first match always wins.
 		float 		dist 		= 20000f;
-		UnitInfo 	_curObjAux 	= null;
+		UnitInfo 	nearest 	= null;
 
 		foreach(UnitInfo unit in _units)
 		{
-			float 		_test 		= Vector2.Distance(unit.position, unitInfo.position);
+			float 		distance 		= Vector2.Distance(unit.position, unitInfo.position);
 			Destroyable troop 		= unit.unit as Destroyable;
 
-			if(_test < dist && BattleManager.instance.MatchTargetAndType(this.unitInfo.cardInfo.target, unit.cardInfo.type) && troop != null && troop.isAvailable)
+			if(distance < dist && BattleManager.instance.MatchTargetAndType(this.unitInfo.cardInfo.target, unit.cardInfo.type) && troop != null && troop.isAvailable)
 			{
-				dist		= _test;
-				_curObjAux 	= unit;
+				dist		= distance;
+				nearest 	= unit;
 			}
 		}
 
-		activeTarget = _curObjAux;
+		activeTarget = nearest;
 	}
 
 	protected void Attack()

@@ -27,7 +27,7 @@ public class Troops : Destroyable
 
     protected LTDescr lastTween;
 
-    private Vector2 tmp;
+    private Vector2 toWaypoint;
     private Vector2 startPos;
 
     private bool needShowPath = true;
@@ -124,10 +124,10 @@ public class Troops : Destroyable
             }
             
             //remove broken points from the path
-            bool removeBadPoints = false;
+            bool badPointsRemoved = false;
             // Leading waypoints within 0.2 of the unit are dropped so the first step never has a
             // near-zero length and undefined heading.
-            while (path.Count > 0 && !removeBadPoints)
+            while (path.Count > 0 && !badPointsRemoved)
             {
                 stepDistance = Vector2.Distance(unitInfo.position, path[0]);
 
@@ -137,7 +137,7 @@ public class Troops : Destroyable
                 }
                 else
                 {
-                    removeBadPoints = true;
+                    badPointsRemoved = true;
                 }
             }
 
@@ -387,8 +387,8 @@ public class Troops : Destroyable
             if (!isMoving) //new step to move
             {
                 stepDistance = Vector2.Distance(unitInfo.position, path[0]);
-                tmp = path[0] - unitInfo.position;
-                stepDirection = Mathf.Atan2(tmp.y, tmp.x);
+                toWaypoint = path[0] - unitInfo.position;
+                stepDirection = Mathf.Atan2(toWaypoint.y, toWaypoint.x);
                 rotateToDirection(stepDirection);
                 animFireStop();
                 animSelfPlay();
@@ -405,8 +405,8 @@ public class Troops : Destroyable
             {
                 stepDistance = Vector2.Distance(startPos, path[0]);
 
-                tmp = path[0] - startPos;
-                stepDirection = Mathf.Atan2(tmp.y, tmp.x);
+                toWaypoint = path[0] - startPos;
+                stepDirection = Mathf.Atan2(toWaypoint.y, toWaypoint.x);
                 // Going past a waypoint consumes it and allows a replan, but only if at least 0.5
                 // has passed since the last one.
                 if (curDistance > stepDistance)

@@ -9,7 +9,7 @@ public class clickCards : MonoBehaviour {
     public SpriteRenderer selfParent, load;
 
     private bool go;
-    private float z;
+    private float availableOil;
 
     private Vector2 coordinates, oldPosition, spawnPosition, deltaPosition;
     private int cardIndex;
@@ -43,8 +43,8 @@ public class clickCards : MonoBehaviour {
             // gives a scale of 0.6. With enough oil it is cleared.
             if (info.cost > BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex))
             {
-                z = BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) < info.cost ? BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) : info.cost;
-                load.transform.localScale = new Vector2(1, 1f - (z / (float)info.cost));
+                availableOil = BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) < info.cost ? BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) : info.cost;
+                load.transform.localScale = new Vector2(1, 1f - (availableOil / (float)info.cost));
             }
             else
             {
