@@ -623,7 +623,7 @@ public class BattleManager
         {
             if (TotalOil() + _startOil[p] - _spentOil[p] - _lostOil[p] > MAX_OIL)
             {
-                _lostOil[p] = TotalOil() + _startOil[p] - _spentOil[p] - (float)MAX_OIL;
+                _lostOil[p] = TotalOil() + _startOil[p] - _spentOil[p] - MAX_OIL;
             }
 
             return TotalOil() + _startOil[p] - _spentOil[p] - _lostOil[p];

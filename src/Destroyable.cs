@@ -65,7 +65,7 @@ public class Destroyable : Unit
 
 		// Incoming damage is scaled by the defender's defense factor and rounded, e.g. 10 damage
 		// at factor 0.75 gives 7.5, rounded to 8.
-		int hits = Mathf.RoundToInt((float)damage*BattleManager.instance.DefenseFactor(unitInfo.playerIndex, unitInfo.cardInfo.country));
+		int hits = Mathf.RoundToInt(damage*BattleManager.instance.DefenseFactor(unitInfo.playerIndex, unitInfo.cardInfo.country));
 		hp -= hits;
 
 		// Health is clamped at zero so the slider never goes negative and the kill check below can
@@ -87,8 +87,8 @@ public class Destroyable : Unit
 
 	private void UpdateSlider()
 	{
-		float val = (float)hp;
-		float valM = (float)maxHp;
+		float val = hp;
+		float valM = maxHp;
 
 		// The first hit swaps the small level image for the full health slider.
 		if(!slider.gameObject.activeSelf)

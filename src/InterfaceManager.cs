@@ -71,7 +71,7 @@ public class InterfaceManager : MonoBehaviour
 				// The table is indexed by level-1, so level must be at least 1. For example, 50
 				// exp at a threshold of 200 gives "50/200" and a bar value of 0.25.
 				expLabel.text = BaseProfile.instance.trunkExp.ToString() + "/" + BaseProfile.expToNextLevel[BaseProfile.instance.level-1];
-				expSlider.value = (float)BaseProfile.instance.trunkExp/(float)BaseProfile.expToNextLevel[BaseProfile.instance.level-1];
+				expSlider.value = (float)BaseProfile.instance.trunkExp/BaseProfile.expToNextLevel[BaseProfile.instance.level-1];
 			}
 
 		}

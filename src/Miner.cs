@@ -48,7 +48,7 @@ public class Miner : Support
 			enemy = enemies[k].unit as Destroyable;
 
 			if(enemy != null && enemy.isAvailable)
-				enemy.MakeDamage((int)((float)damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, this.unitInfo.cardInfo.country)));
+				enemy.MakeDamage((int)(damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, this.unitInfo.cardInfo.country)));
 		}
 
 		// The 2 second delay leaves time for the blast particles and sound.

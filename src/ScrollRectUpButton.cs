@@ -33,7 +33,7 @@ public class ScrollRectUpButton : MonoBehaviour {
 		// NaN never equals any value, so the first Update always refreshes the button.
 		lastAnchoredPosition = float.NaN;
 
-		scrollBody = (scrollRect as ScrollRect).content;
+		scrollBody = scrollRect.content;
 
 		alpha = Color.white;
 		alpha.a = 0f;

@@ -61,7 +61,7 @@ public class Tower : Destroyable
 			{
 				// Damage is scaled by the attacker's factor and cut to a whole number, e.g. 10 at
 				// factor 1.25 gives 12.
-				unit.MakeDamage((int)((float)damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, unitInfo.cardInfo.country)));
+				unit.MakeDamage((int)(damage*BattleManager.instance.DamageFactor(unitInfo.playerIndex, unitInfo.cardInfo.country)));
 
 				this.animFirePlay();
 			}

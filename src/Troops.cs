@@ -353,7 +353,7 @@ public class Troops : Destroyable
         if (activeTarget != null)
         {
             // Damage is scaled then cut to an int; 15 damage × 1.1 gives 16.
-            int finalDamage = (int)((float)damage * BattleManager.instance.DamageFactor(unitInfo.playerIndex, unitInfo.cardInfo.country));
+            int finalDamage = (int)(damage * BattleManager.instance.DamageFactor(unitInfo.playerIndex, unitInfo.cardInfo.country));
             Destroyable destroyable = activeTarget.unit as Destroyable;
             if (destroyable != null && destroyable.isAvailable)
             {

@@ -75,7 +75,7 @@ public class UnitFactory {
 			if (!BattleManager.instance.isBattleFinished) {
 				// Random.Range with int arguments excludes the upper bound, so this picks
 				// ClickCard1 through ClickCard4.
-				NTSound.GetSound ("ClickCard" + (int)Random.Range (1, 5)).Play ();
+				NTSound.GetSound ("ClickCard" + Random.Range (1, 5)).Play ();
 			}
 		}
 		else{
@@ -110,7 +110,7 @@ public class UnitFactory {
 		int rows = (int)position.y;
 		for (int i = rows; i < 29; ++i) {
 			if(MyGame.instance.battlefield[i,(int)position.x] != 1){
-				spawnPosition = new Vector2((float)i,(float)(int)position.x);
+				spawnPosition = new Vector2(i,(int)position.x);
 				return spawnPosition; 
 			}
 		}

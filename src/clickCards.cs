@@ -44,7 +44,7 @@ public class clickCards : MonoBehaviour {
             if (info.cost > BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex))
             {
                 availableOil = BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) < info.cost ? BattleManager.instance.GetPlayerOil(MyGame.instance.playerIndex) : info.cost;
-                load.transform.localScale = new Vector2(1, 1f - (availableOil / (float)info.cost));
+                load.transform.localScale = new Vector2(1, 1f - (availableOil / info.cost));
             }
             else
             {
