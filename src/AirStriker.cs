@@ -106,8 +106,7 @@ public class AirStriker : Troops {
 	}
 
 	protected override float getDistance(Vector2 pos, Vector2 targetPos){
-		float distance = Vector2.Distance(pos, targetPos);
-		return distance;
+		return Vector2.Distance(pos, targetPos);
 	}
 
 	protected override void rotateToDirection(float angle, bool IsTarget = false, float delay = 0.1f){

@@ -200,7 +200,6 @@ public class BaseProfile
     {
         get
         {
-            int lvl = level;
             if (level < 2)
                 return exp;
             return exp - expToNextLevelCumulative[level - 2];

@@ -1054,9 +1054,8 @@ public class BattleManager
     /// </summary>
     public bool IsInCenter(Vector2 pos)
     {
-        bool res = (Mathf.Abs(pos.x - ROCK.x) <= 2) &&
+        return (Mathf.Abs(pos.x - ROCK.x) <= 2) &&
             (Mathf.Abs(pos.y - ROCK.y) <= 1);
-        return res;
     }
 
     /// <summary>

@@ -86,7 +86,6 @@ public class CardInfo
 						// Each level step multiplies by 1.1 and a step down divides by it, e.g.
 						// two levels up gives 1.21, so damage 100 becomes ceil(121.0) = 121.
 						float mul = Mathf.Pow(1.1f, deltaLevel);
-						int spawn_deltaLevel = deltaLevel;
 						
 						_level = level;
 						
@@ -109,7 +108,7 @@ public class CardInfo
 						
 							
 						 // Spawned units shift level by the same delta as the card.
-						 _spawn_level += spawn_deltaLevel;
+						 _spawn_level += deltaLevel;
 					}
 
 					
@@ -529,9 +528,7 @@ public class CardsFactory
 		public List <UnitInfo> GetUnitInfo(int playerIndex, CardInfo card, Vector2 position)
 			{
 				// A count below 1 still yields one unit.
-				int cnt = Mathf.Max(card.count, 1);
-				
-				return GetUnitInfo(playerIndex, card, position, cnt);
+				return GetUnitInfo(playerIndex, card, position, Mathf.Max(card.count, 1));
 					
 			}
 		
@@ -561,8 +558,7 @@ public class CardsFactory
 
 						// Positions follow the card's count rather than the count passed in; only
 						// the index picks the offset.
-						UnitInfo unit = new UnitInfo (playerIndex, unitId, card, GetMultiplePosition(position, card.count, i));
-						list.Add(unit);                        
+						list.Add(new UnitInfo (playerIndex, unitId, card, GetMultiplePosition(position, card.count, i)));
 					}
 														
 				return list;
@@ -628,13 +624,11 @@ public class CardsFactory
 		/// </summary>
 		public CardInfo GetCardInfo(int id, int level)
 		{
-			CardInfo info = null;
 			for(int i=0;i<_cards.Count;++i)
 			{
 				if(_cards[i].id == id)
 				{
-					info = new CardInfo (_cards[i], level);
-					return info;
+					return new CardInfo (_cards[i], level);
 				}
 			}
 			
@@ -643,13 +637,11 @@ public class CardsFactory
 
 		public CardInfo GetCardInfo(int id, int level, float exit_time)
 		{
-			CardInfo info = null;
 			for(int i=0;i<_cards.Count;++i)
 			{
 				if(_cards[i].id == id)
 				{
-					info = new CardInfo (_cards[i], level, exit_time);
-					return info;
+					return new CardInfo (_cards[i], level, exit_time);
 				}
 			}
 			
@@ -679,13 +671,11 @@ public class CardsFactory
 			
 			public CardInfo GetCardInfo(string name, int level, float exit_time)
 			{
-                CardInfo info = null;
                 for(int i=0;i<_cards.Count;++i)
                         {
                             if(_cards[i].name == name)
                                 {
-                                    info = new CardInfo(_cards[i], level, exit_time);
-                                    return info;
+                                    return new CardInfo(_cards[i], level, exit_time);
                                 }
                         }	
                                 

@@ -318,8 +318,7 @@ public class LoadingPageScript : MonoBehaviour
         if (progressUpdateSlider != null)
         {
             // Async operation progress moves the slider from the last saved value up to 0.8.
-            float valueToSet = sliderValueBeforeNextStep + value * (0.8f - sliderValueBeforeNextStep);
-            progressUpdateSlider.value = valueToSet;
+            progressUpdateSlider.value = sliderValueBeforeNextStep + value * (0.8f - sliderValueBeforeNextStep);
         }
     }
 

@@ -97,8 +97,7 @@ public class PathFinder{
         w = weights;
         init(start, finish, radius*scale);
         StartAStar();
-        List<Point> res = GetBestPath(bestPoint);        
-        return res;
+        return GetBestPath(bestPoint);
     }
     void ShowPath(){
         int r = BattleManager.FIELD_SIZE.r*BattleManager.FIELD_SCALE;
@@ -231,8 +230,7 @@ public class PathFinder{
     }
     
     bool checkPoint(Point p){        
-        float dist = Point.Distance(f, p);          
-        return (dist <= radius);        
+        return (Point.Distance(f, p) <= radius);
     }
     
     Point rangePoint = new Point(0, 0);
@@ -255,11 +253,9 @@ public class PathFinder{
     /// World x maps to columns and y to rows, each multiplied by scale and rounded.
     /// </summary>
     public Point Vector2ToPoint(Vector2 vec){        
-	    Point res = new Point(Mathf.RoundToInt(vec.y * scale), Mathf.RoundToInt(vec.x * scale));
-        return res;
+        return new Point(Mathf.RoundToInt(vec.y * scale), Mathf.RoundToInt(vec.x * scale));
     }
     public Vector2 PointToVector2(Point p){        
-        Vector2 res = new Vector2((0f + p.c)/(0f + scale), (0f + p.r)/(0f + scale));        
-        return res;
+        return new Vector2((0f + p.c)/(0f + scale), (0f + p.r)/(0f + scale));
     }
 }
