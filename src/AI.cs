@@ -22,7 +22,7 @@ public class AI
         // Eight random cards of the factory at level 1 (towers have negative ids and are left out).
         List<int> ids = RandomListTool.RandomizeIntegers(CardsFactory.instance.allCardIDList);
         List<CardInfo> cards = new List<CardInfo>();
-        for (int i = 0; i < ids.Count && cards.Count < 8; i++)
+        for (int i = 0; i < ids.Count && cards.Count < Deck.SETUP_SIZE; i++)
         {
             cards.Add(CardsFactory.instance.GetCardInfo(ids[i], 1));
         }

@@ -212,12 +212,12 @@ public class BattleManager
         _stat[PLAYER2] = new List<CardStat>();
 
         _powerups = new float[2][];
-        _powerups[0] = new float[3] { -1f, -1f, -1f };
-        _powerups[1] = new float[3] { -1f, -1f, -1f };
+        _powerups[PLAYER1] = new float[3] { -1f, -1f, -1f };
+        _powerups[PLAYER2] = new float[3] { -1f, -1f, -1f };
 
         _powerupsInfo = new CardInfo[2][];
-        _powerupsInfo[0] = new CardInfo[3] { null, null, null };
-        _powerupsInfo[1] = new CardInfo[3] { null, null, null };
+        _powerupsInfo[PLAYER1] = new CardInfo[3] { null, null, null };
+        _powerupsInfo[PLAYER2] = new CardInfo[3] { null, null, null };
 
         _units = new List<UnitInfo>[2];
         _units[PLAYER1] = new List<UnitInfo>();
@@ -848,7 +848,7 @@ public class BattleManager
         if (BaseProfile.instance.tutorial)
         {
             AnalytiAll.EventManager.LogEvent("Complete Tutorial",
-                Main.toDictionary((_score[0] > _score[1] ? "win" : "lose"), "score: " + _score[0] + ":" + _score[1])
+                Main.toDictionary((_score[PLAYER1] > _score[PLAYER2] ? "win" : "lose"), "score: " + _score[PLAYER1] + ":" + _score[PLAYER2])
             );
         }
 
@@ -868,7 +868,7 @@ public class BattleManager
             {
                 AnalytiAll.EventManager.LogEvent("Lose Battle");
             }
-            MyGame.instance.SendBattleResult(_players[PLAYER1], _players[PLAYER2], _score[PLAYER1], _score[PLAYER2], _stat[0], _stat[1]);
+            MyGame.instance.SendBattleResult(_players[PLAYER1], _players[PLAYER2], _score[PLAYER1], _score[PLAYER2], _stat[PLAYER1], _stat[PLAYER2]);
         }
     }
 
@@ -939,7 +939,7 @@ public class BattleManager
             {
                 for (int j = 0; j < cols; ++j)
                 {
-                    weights[i][j] = MyGame.instance.weights[i / 2, j / 2];
+                    weights[i][j] = MyGame.instance.weights[i / FIELD_SCALE, j / FIELD_SCALE];
                 }
             }
             FillPlayerUnitsWeight(rows, cols, _units[PLAYER1]);

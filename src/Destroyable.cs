@@ -136,7 +136,7 @@ public class Destroyable : Unit
 
 		if(isAvailable && unitOutline != null)
 		{
-			SetPowerUp(BattleManager.instance.GetPowerUpState(this._unitInfo, "ussr"),BattleManager.instance.GetPowerUpState(this._unitInfo, "usa"),BattleManager.instance.GetPowerUpState(this._unitInfo, "germany"));
+			SetPowerUp(BattleManager.instance.GetPowerUpState(this._unitInfo, BattleManager.USSR_COUNTRY),BattleManager.instance.GetPowerUpState(this._unitInfo, BattleManager.USA_COUNTRY),BattleManager.instance.GetPowerUpState(this._unitInfo, BattleManager.GERMANY_COUNTRY));
 
 			// The outline and sprite colour only change when the power-up state differs from last
 			// frame's copy.

@@ -126,7 +126,7 @@ public class GaragePanelController : MonoBehaviour
 			deckCardsUIList = deckGrids[i].GetComponentsInChildren<CardInCollectionScript>(true).ToList();
 			// Every deck grid is padded to 8 slots, and setup[i] is read for each slot, so each
 			// setup needs at least as many entries as its grid has cards.
-			int totalCount = 8 - deckCardsUIList.Count;
+			int totalCount = Deck.SETUP_SIZE - deckCardsUIList.Count;
 			if (totalCount > 0) {
 				CardInCollectionScript card;
 				for (int z=0; z<totalCount; z++) {
@@ -168,7 +168,7 @@ public class GaragePanelController : MonoBehaviour
 		}
 
 		// The divisor is fixed at 8. For example, costs totalling 30 show "3.8".
-		avgCost = avgCost / 8;
+		avgCost = avgCost / Deck.SETUP_SIZE;
 
 		if (avgCostText != null)
 		{

@@ -625,7 +625,7 @@ public class ProfileManager : MonoBehaviour
 		{
 			// Each empty slot sc is filled with the sc-th available card. This assumes no setup
 			// has more than 8 slots.
-			if (BaseProfile.instance.playersDeck.allAvailableCards.Count >= 8)
+			if (BaseProfile.instance.playersDeck.allAvailableCards.Count >= Deck.SETUP_SIZE)
 			{
 				int saveIndex = -1;
 				for (int s = 0; s < BaseProfile.instance.playersDeck.setup.Length; s++)
