@@ -48,7 +48,7 @@ public class AI
         if (BattleManager.instance.isBattleFinished || !GameTimer.instance.IsBattleStarted)
             return;
 
-        float time = GameTimer.instance.GetBattleTimeMs();
+        float time = GameTimer.instance.GetBattleTime();
         if (time < nextMoveTime)
             return;
 

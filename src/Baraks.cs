@@ -36,7 +36,7 @@ public class Baraks : Building {
 		side = BattleManager.instance.GetSide (unitInfo);
 		playerIndex = unitInfo.playerIndex;
 
-		time = GameTimer.instance.GetBattleTimeMs();
+		time = GameTimer.instance.GetBattleTime();
 	}
 	
 	public override void Update(){
@@ -46,7 +46,7 @@ public class Baraks : Building {
 		if (isAlive) {
 			// The timer moves forward by spawnTime instead of resetting, so a late frame does not
 			// shift later spawns.
-			if (GameTimer.instance.GetBattleTimeMs() - time >= spawnTime){
+			if (GameTimer.instance.GetBattleTime() - time >= spawnTime){
 				time += spawnTime;
 				createSoldiers();
 			}
@@ -69,7 +69,7 @@ public class Baraks : Building {
 		spawnUnits = CardsFactory.instance.GetUnitInfo (playerIndex, info, pos, spawnCount);
 		
 		// Every spawn is sent as a move, but objects are built here only for player 0.
-		BattleManager.instance.MakeMove(new CardMove (spawnUnits, GameTimer.instance.GetBattleTimeMs()), 0);
+		BattleManager.instance.MakeMove(new CardMove (spawnUnits, GameTimer.instance.GetBattleTime()), 0);
 		if (playerIndex == 0) {
 			UnitFactory.instance.CreateUnits (spawnUnits, spawnCount);
 		}

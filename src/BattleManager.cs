@@ -581,7 +581,7 @@ public class BattleManager
     {
         if (_gameTimer.IsBattleStarted)
         {   
-            return (extra_time_used ? (BATTLE_DURATION + EXTRA_TIME) : BATTLE_DURATION) - _gameTimer.GetBattleTimeMs();
+            return (extra_time_used ? (BATTLE_DURATION + EXTRA_TIME) : BATTLE_DURATION) - _gameTimer.GetBattleTime();
         }
         else 
         {
@@ -597,7 +597,7 @@ public class BattleManager
     {
         if (_gameTimer.IsBattleStarted)
         {
-            float time = _gameTimer.GetBattleTimeMs();
+            float time = _gameTimer.GetBattleTime();
             float res = (time / OIL_TIME);
             if (res > oil_count)
             {
@@ -764,7 +764,7 @@ public class BattleManager
         }
         if (_gameTimer.IsBattleStarted)
         {
-            if((_gameTimer.GetBattleTimeMs() >= EXTRA_OIL_TIME)&&(!extra_oil_mode))
+            if((_gameTimer.GetBattleTime() >= EXTRA_OIL_TIME)&&(!extra_oil_mode))
             {
                 extra_oil_mode = true;
                 Debug.Log("OIL X2 SPEED");
@@ -777,7 +777,7 @@ public class BattleManager
             }
             // At 180 a decided score ends the battle. A tie grants one extra 60, and after 240 the
             // battle ends even if the score is still tied.
-            if (_gameTimer.GetBattleTimeMs() >= BATTLE_DURATION) //STOP ON 3 minutes
+            if (_gameTimer.GetBattleTime() >= BATTLE_DURATION) //STOP ON 3 minutes
             {
                 if (_score[PLAYER1] != _score[PLAYER2])
                 {
@@ -789,7 +789,7 @@ public class BattleManager
                     Debug.Log("EXTRA TIME IS USED");
                 }
 
-                if (extra_time_used && (_gameTimer.GetBattleTimeMs() >= BATTLE_DURATION + EXTRA_TIME))
+                if (extra_time_used && (_gameTimer.GetBattleTime() >= BATTLE_DURATION + EXTRA_TIME))
                 {
                     StopBattle();
                 }
@@ -1081,7 +1081,7 @@ public class BattleManager
     public void StartPowerUp(int playerIndex, CardInfo card)
     {
         int n = GetCountry(card.country);
-        _powerups[playerIndex][n] = _gameTimer.GetBattleTimeMs();
+        _powerups[playerIndex][n] = _gameTimer.GetBattleTime();
         _powerupsInfo[playerIndex][n] = card;
     }
 
@@ -1096,7 +1096,7 @@ public class BattleManager
         {
             return -1;
         }
-        float time = _gameTimer.GetBattleTimeMs();
+        float time = _gameTimer.GetBattleTime();
         return (time - _powerups[playerIndex][n]) / POWERUP_DURATION;
     }
 
@@ -1254,7 +1254,7 @@ public class BattleManager
     /// </summary>
     private void RefreshPowerUps()
     {
-        float time = _gameTimer.GetBattleTimeMs();
+        float time = _gameTimer.GetBattleTime();
         for (int i = PLAYER1; i <= PLAYER2; ++i)
         {
             for (int j = 0; j < COUNTRIES_COUNT; ++j)

@@ -11,26 +11,26 @@ public class CardMove
 	private CardInfo _card;
 	private List <UnitInfo> _units;
 	private Vector2 _position;
-	private float _bornLocalTimeMs;
+	private float _bornLocalTime;
 	private double _bornGlobalTimeMs;
 	
 	/// <summary>
 	/// Takes owner, card and position from the first unit, so units must be non-empty and all from
 	/// one card.
 	/// </summary>
-	public CardMove(List <UnitInfo>units, float moveTimeMs)
+	public CardMove(List <UnitInfo>units, float moveTime)
 		{
 			_units = units;
 			_playerIndex = units[0].playerIndex;
 			_card = units[0].cardInfo;
 			_position = units[0].position;
 			
-			// Units appear exit_time after the move, e.g. a move at 3000 with exit_time 1000 is
-			// born at battle time 4000.
-			_bornLocalTimeMs = moveTimeMs + card.exit_time;
+			// Units appear exit_time after the move, e.g. a move at 3 s with exit_time 1 is born at
+			// battle time 4 s.
+			_bornLocalTime = moveTime + card.exit_time;
 			// Gives -1 when the battle timer has not started, and every unit then gets -1 as its
 			// born time.
-			_bornGlobalTimeMs = GameTimer.instance.GetGlobalTimeByLocalGameTimeMs(_bornLocalTimeMs);
+			_bornGlobalTimeMs = GameTimer.instance.GetGlobalTimeMsByLocalGameTime(_bornLocalTime);
 			
 				
 			// Every unit of the move shares one born time.
@@ -52,6 +52,6 @@ public class CardMove
 	
 	public void show()
 		{
-			Debug.Log("Player "+_playerIndex+" move: "+card.id+"("+card.name+") cost="+card.cost+" to ("+_position.x+","+_position.y+") at "+(int)_bornLocalTimeMs);
+			Debug.Log("Player "+_playerIndex+" move: "+card.id+"("+card.name+") cost="+card.cost+" to ("+_position.x+","+_position.y+") at "+(int)_bornLocalTime);
 		}
 }

@@ -87,9 +87,9 @@ public class GameTimer
 			{get{return (_battleStartTime>=0) &&  (Time.realtimeSinceStartup - _battleStartTime >= 0);}}
 			
 		/// <summary>
-		/// -1 when the battle has not started.
+		/// Seconds since the battle started; -1 when it has not started.
 		/// </summary>
-		public float GetBattleTimeMs()
+		public float GetBattleTime()
 			{
 				if(IsBattleStarted) 
 					{
@@ -102,11 +102,11 @@ public class GameTimer
 		/// <summary>
 		/// -1 when the battle has not started, so callers must check for it.
 		/// </summary>
-		public double GetGlobalTimeByLocalGameTimeMs(float anyBattleTimeMs)
+		public double GetGlobalTimeMsByLocalGameTime(float anyBattleTime)
 		{
 			if(IsBattleStarted)
 			{
-				return (_globalTimeOffset+(_battleStartTime - _localTimeOffset+anyBattleTimeMs) * 1000);
+				return (_globalTimeOffset+(_battleStartTime - _localTimeOffset+anyBattleTime) * 1000);
 			}
 			else return -1;
 		}

@@ -113,7 +113,7 @@ public class Troops : Destroyable
         if (needUpdatePath && !isMoving)
         {
             needUpdatePath = false;
-            lastPathUpdated = GameTimer.instance.GetBattleTimeMs();
+            lastPathUpdated = GameTimer.instance.GetBattleTime();
 
 			// Outside the centre the target position is corrected first, and getDistance applies
 			// the same correction, so planning and range checks agree.
@@ -414,7 +414,7 @@ public class Troops : Destroyable
                     isMoving = false;
                     startPos = path[0];
                     path.RemoveAt(0);
-                    if (GameTimer.instance.GetBattleTimeMs() - lastPathUpdated > 0.5f)
+                    if (GameTimer.instance.GetBattleTime() - lastPathUpdated > 0.5f)
                     {
                         needUpdatePath = true;
                     }

@@ -208,7 +208,7 @@ public class clickCards : MonoBehaviour {
         transform.localScale = new Vector2(1, 1);
         // Records the move with the battle time, then rolls the card back and shows the next card
         // and fifth-slot preview.
-        BattleManager.instance.MakeMove(new CardMove(infoUnits, GameTimer.instance.GetBattleTimeMs()));
+        BattleManager.instance.MakeMove(new CardMove(infoUnits, GameTimer.instance.GetBattleTime()));
         MyGame.instance.army.RollBackCard(cardIndex);
         selfSprite.sprite = CardInCollectionScript.GetSpriteByID(MyGame.instance.army.cards[cardIndex].id);
         MyGame.instance.fiveCard.sprite = CardInCollectionScript.GetSpriteByID(MyGame.instance.army.cards[4].id);

@@ -25,7 +25,7 @@ public class BattleTests
         CardInfo card = CardsFactory.instance.GetCardInfo(name, 1, -1f);
         List<UnitInfo> units = CardsFactory.instance.GetUnitInfo(player, card, new Vector2(x, y));
         if (player == 0) UnitFactory.instance.CreateUnits(units);
-        BattleManager.instance.MakeMove(new CardMove(units, GameTimer.instance.GetBattleTimeMs()), 0);
+        BattleManager.instance.MakeMove(new CardMove(units, GameTimer.instance.GetBattleTime()), 0);
         return units;
     }
 
@@ -308,7 +308,7 @@ public class BattleTests
             Assert.NotNull(Harness.Find("TutorialText"));
             h.Do("wait 4", "drag 0 0 -3");
             Assert.Null(Harness.Find("TutorialText"));
-            h.Until(() => GameTimer.instance.GetBattleTimeMs() > 11.5f);
+            h.Until(() => GameTimer.instance.GetBattleTime() > 11.5f);
             Assert.DoesNotContain(BattleManager.instance.GetMoves(), m => m.playerIndex == 1);
             h.Do("wait 1");
             Assert.Contains(BattleManager.instance.GetMoves(), m => m.playerIndex == 1);
