@@ -57,7 +57,7 @@ public class AI
         if (BattleManager.instance.GetPlayerOil(playerIndex) < card.cost)
             return;
 
-        // Player 1 holds the low rows (1 to 12), player 0 the high ones (16 to 27).
+        // Player 1 plays on the low rows (2 to 11), player 0 on the high ones (16 to 25).
         Vector2 position = new Vector2(Random.Range(3, 18), playerIndex == 1 ? Random.Range(2, 12) : Random.Range(16, 26));
         List<UnitInfo> units = CardsFactory.instance.GetUnitInfo(playerIndex, card, position);
         BattleManager.instance.MakeMove(new CardMove(units, time));

@@ -75,7 +75,7 @@ public class Dummy : Main
         {
             shots[i].enabled = true;
             NTSound.PlayOneShot("ShotSound");
-            // Each shot waits 0.15 to 0.2 seconds, so five shots take about 1.5 to 1.5 seconds
+            // Each shot waits 0.15 to 0.2 seconds, so five shots take about 0.75 to 1 second
             // plus the 0.5 second lead-in.
             yield return new WaitForSeconds(UnityEngine.Random.Range(0.15f, 0.2f));
         }
