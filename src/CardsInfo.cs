@@ -550,7 +550,7 @@ public class CardsFactory
                         else
                         {
                             // Positive ids mix in the battle time in whole seconds modulo 1000, e.g.
-                            // card 7, player 1, time 345 s, index 0 gives ((71*1000+345)*10) = 713450;
+                            // card 7, player 1, time 125 s, index 0 gives ((71*1000+125)*10) = 711250;
                             // two casts of one card within the same second get equal ids.
                             unitId = ((card.id * 10 + playerIndex) * 1000 + Mathf.RoundToInt(GameTimer.instance.GetBattleTime()) % 1000) * 10 + i;
                         }
